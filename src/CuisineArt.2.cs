@@ -1,9 +1,6 @@
 using BepInEx;
-using BepInEx.Configuration;
-using Jotunn.Configs;
 using Jotunn.Entities;
 using Jotunn.Managers;
-using Jotunn.Utils;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -237,7 +234,7 @@ namespace HearthTable
             Directory.CreateDirectory(folder);
             var obj = new StringBuilder("mtllib " + id + ".mtl\n");
             var mtl = new StringBuilder(); int offset = 1;
-            foreach (var filter in visual.GetComponentsInChildren<MeshFilter>())
+            foreach (var filter in visual.GetComponentsInChildren<MeshFilter>(true))
             {
                 var mesh = filter.sharedMesh; var material = filter.GetComponent<MeshRenderer>().sharedMaterial;
                 string name = material.name; obj.Append("g " + filter.name + "\nusemtl " + name + "\n");

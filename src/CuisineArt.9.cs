@@ -84,6 +84,17 @@ internal static partial class CuisineArt
         private readonly Dictionary<string, List<Vector3>> organicNormals = new Dictionary<string, List<Vector3>>();
         private readonly Dictionary<string, Material> mats = new Dictionary<string, Material>();
         internal Builder(GameObject target, string id = null) { root = target; foodId = id; }
+        /// <summary>
+        /// The box (centre and size) of the food ingredient being built, on which HandCut lays its
+        /// 4 x 4 lattice: X, Y and Z map lattice index 0..3 across the box, and Tx and Ty turn
+        /// HandCut's half-step coordinate (-0.5 to 1) into its normalized u and v (-0.5 to 0.5).
+        /// </summary>
+        private Vector3 cutCenter, cutSize;
+        internal float Tx(float t) => (t + .5f) / 1.5f - .5f;
+        internal float Ty(float t) => (t + .5f) / 1.5f - .5f;
+        internal float X(float i) => cutCenter.x + (i / 3f - .5f) * cutSize.x;
+        internal float Y(int j) => cutCenter.y + (j / 3f - .5f) * cutSize.y;
+        internal float Z(float j) => cutCenter.z + (j / 3f - .5f) * cutSize.z;
         internal bool IsFood => foodId != null;
         internal void Tri(string material, Vector3 a, Vector3 b, Vector3 c)
         {
@@ -159,7 +170,7 @@ internal static partial class CuisineArt
         {
             // For food, IngredientShape takes over completely. Everything below this point in the
             // method runs only when IsFood is false.
-            if (IsFood) { IngredientShape(this, foodId, m, center, size); return; }
+            if (IsFood) { cutCenter = center; cutSize = size; IngredientShape(this, foodId, m, center, size); return; }
             segments = Mathf.Max(12, segments + 4);
             rings = Mathf.Max(7, rings + 2);
             if (IsFood) { segments = Mathf.Min(segments, 18); rings = Mathf.Min(rings, 10); }

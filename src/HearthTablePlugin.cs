@@ -1,9 +1,6 @@
 using BepInEx;
-using BepInEx.Configuration;
 using HarmonyLib;
-using Jotunn.Extensions;
 using Jotunn.Managers;
-using Jotunn.Utils;
 using Newtonsoft.Json;
 using System.Collections.Generic;
 using UnityEngine;

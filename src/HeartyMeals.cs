@@ -6,7 +6,6 @@ using System.Reflection;
 using HarmonyLib;
 using Jotunn.Entities;
 using Jotunn.Managers;
-using Jotunn.Utils;
 using Newtonsoft.Json;
 using TMPro;
 using UnityEngine;

@@ -4,7 +4,6 @@ using System.Linq;
 using HarmonyLib;
 using Jotunn.Entities;
 using Jotunn.Managers;
-using Jotunn.Utils;
 using Newtonsoft.Json;
 using TMPro;
 using UnityEngine;

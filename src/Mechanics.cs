@@ -4,7 +4,6 @@ using System.Reflection;
 using HarmonyLib;
 using Jotunn.Entities;
 using Jotunn.Managers;
-using Jotunn.Utils;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,8 +1,6 @@
 using BepInEx;
-using Jotunn.Configs;
 using Jotunn.Entities;
 using Jotunn.Managers;
-using Jotunn.Utils;
 using HarmonyLib;
 using Newtonsoft.Json;
 using System;
