@@ -91,12 +91,15 @@ public class GameplayTests : IClassFixture<Booted>
         InventoryGui.instance.DoCrafting(player);
         Assert.Equal(0, player.GetInventory().CountItems(result));
         // A Strainer placed in reach changes the kitchen, so the known recipes refresh.
-        Place("HT_A_Strainer", at + new Vector3(1.5f, 0, 0));
+        GameObject strainer = Place("HT_A_Strainer", at + new Vector3(1.5f, 0, 0));
         Host.Run(1.1f);
         Assert.True(player.IsRecipeKnown(result));
         Assert.Contains(recipe, Available());
         InventoryGui.instance.DoCrafting(player);
         Assert.Equal(dish.amount, player.GetInventory().CountItems(result));
+        // Known, but no longer listed once the Strainer is gone.
+        UnityEngine.Object.Destroy(strainer);
+        Assert.DoesNotContain(recipe, Available());
         // Another station never lists it.
         player.SetCraftingStation(Place("piece_bench01", at + new Vector3(0, 0, 30)).GetComponent<CraftingStation>());
         Assert.DoesNotContain(recipe, Available());

@@ -27,7 +27,7 @@
 //   Placing pieces (there is no physics: the aim is set by the caller):
 //     SetSelectedPiece(GameObject piecePrefab): makes the ghost m_placementGhost, a copy kept under an inactive
 //       holder so it never wakes; null clears the selection.
-//     SetAim(Vector3 point, Vector3 normal, Piece hitPiece = null) / ClearAim(): what the placement ray hits
+//     SetAim(Vector3 point, Vector3 normal, Piece hitPiece = null): what the placement ray hits
 //       (fields m_aimHit, m_aimPoint, m_aimNormal, m_aimPiece); PieceRayTest answers from them.
 //     UpdatePlacementGhost(bool flashGuardStone): calls PieceRayTest; on a hit moves the ghost to the point
 //       (rotation identity) and sets m_placementStatus Valid, otherwise Invalid.
@@ -227,14 +227,10 @@ public class Player : Character
         m_placementGhost = Instantiate(piecePrefab, s_ghostHolder.transform);
     }
 
-    public Piece GetSelectedPiece() => m_buildPiece ? m_buildPiece.GetComponent<Piece>() : null;
-
     public void SetAim(Vector3 point, Vector3 normal, Piece hitPiece = null)
     {
         m_aimHit = true; m_aimPoint = point; m_aimNormal = normal; m_aimPiece = hitPiece;
     }
-
-    public void ClearAim() { m_aimHit = false; m_aimPiece = null; }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     private bool PieceRayTest(out Vector3 point, out Vector3 normal, out Piece piece, bool water)

@@ -15,8 +15,6 @@
 //     SetupRequirement(Transform elementRoot, Piece.Requirement req, Player player, bool craft, int quality):
 //       shows the row and sets its child "res_name" TMP_Text to the localized item name; a null requirement
 //       (or item) hides the row and returns false.
-//     SetupRequirementList(Player player): SetupRequirement for each row of m_recipeRequirementList with
-//       m_craftRecipe's resources (extra rows get null).
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using TMPro;
@@ -80,13 +78,6 @@ public class InventoryGui : MonoBehaviour
         foreach (Piece.Requirement r in recipe.m_resources)
             if (r != null && r.m_resItem) inventory.RemoveItem(r.m_resItem.m_itemData.m_shared.m_name, r.m_amount);
         inventory.AddItem(recipe.m_item.gameObject, recipe.m_amount);
-    }
-
-    public void SetupRequirementList(Player player)
-    {
-        Piece.Requirement[] resources = m_craftRecipe ? m_craftRecipe.m_resources : new Piece.Requirement[0];
-        for (int i = 0; i < m_recipeRequirementList.Length; i++)
-            SetupRequirement(m_recipeRequirementList[i], i < resources.Length ? resources[i] : null, player, true, 1);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]

@@ -4,7 +4,7 @@
 //   Inventory (Player.GetInventory()):
 //     ItemDrop.ItemData AddItem(GameObject itemPrefab, int amount)  adds to the stack of the same shared m_name
 //                                                                   (or a new one); the owner learns the material.
-//     int CountItems(string sharedName); bool HaveItem(string sharedName);
+//     int CountItems(string sharedName);
 //     bool RemoveItem(string sharedName, int amount)                 false (and nothing removed) when too few.
 //     List<ItemDrop.ItemData> GetAllItems()
 //   ItemDrop.ItemData.m_shared is shared by every ItemData made from one prefab (AddItem keeps the reference).
@@ -88,8 +88,6 @@ public class Inventory
         foreach (ItemDrop.ItemData item in m_inventory) if (item.m_shared.m_name == sharedName) count += item.m_stack;
         return count;
     }
-
-    public bool HaveItem(string sharedName) => CountItems(sharedName) > 0;
 
     public bool RemoveItem(string sharedName, int amount)
     {

@@ -40,7 +40,6 @@ public class Localization
     }
 
     public string GetSelectedLanguage() => m_language;
-    public List<string> GetLanguages() => new List<string>(m_languages.Keys);
 
     public string Localize(string text)
     {

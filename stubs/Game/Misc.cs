@@ -3,12 +3,12 @@
 // WearNTear and Feast.
 // Caller-driven behaviour:
 //   "text".GetStableHashCode()              deterministic 32-bit FNV-1a hash of the UTF-16 chars.
-//   Utils.SetSaveDataPath(path) / Utils.GetSaveDataPath()
+//   Utils.SetSaveDataPath(path)
 //   Version.CurrentVersion.ToString()       the game version text.
 //   ZNetView: IsValid() is true once its object has woken in the world (Awake ran), false on templates;
 //            IsOwner() equals IsValid().
 //   ObjectDB: AddComponent<ObjectDB>() on an active object (Awake sets ObjectDB.instance), or set instance
-//            directly; GetItemPrefab / GetStatusEffect search the lists at every call.
+//            directly; GetItemPrefab searches the list at every call.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -32,7 +32,6 @@ public static class Utils
 {
     private static string s_saveDataPath = Path.Combine(AppContext.BaseDirectory, "SaveData");
     public static void SetSaveDataPath(string path) => s_saveDataPath = path;
-    public static string GetSaveDataPath() => s_saveDataPath;
 }
 
 public static class Version
@@ -63,11 +62,6 @@ public class ObjectDB : MonoBehaviour
     public GameObject GetItemPrefab(string name)
     {
         foreach (GameObject item in m_items) if (item && item.name == name) return item;
-        return null;
-    }
-    public StatusEffect GetStatusEffect(int nameHash)
-    {
-        foreach (StatusEffect se in m_StatusEffects) if (se && se.NameHash() == nameHash) return se;
         return null;
     }
 }

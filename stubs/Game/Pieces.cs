@@ -13,7 +13,7 @@ using UnityEngine;
 
 public class Piece : MonoBehaviour
 {
-    public enum PieceCategory { Misc, Crafting, BuildingWorkbench, BuildingStonecutter, Furniture }
+    public enum PieceCategory { Misc, Crafting, BuildingWorkbench, BuildingStonecutter }
 
     [Serializable]
     public class Requirement

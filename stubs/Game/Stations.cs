@@ -6,15 +6,13 @@
 //          (every entry once; entries of destroyed extensions stay, nothing removes them).
 //   StationExtension: when it wakes in the world (Awake, retried in Start) it adds itself once to the
 //          nearest live CraftingStation whose m_name equals m_craftingStation.m_name within m_maxStationDistance
-//          (CraftingStation.AddExtension, no duplicates); GetAttachedStation() tells which. Its OnDestroy does not
+//          (CraftingStation.AddExtension, no duplicates). Its OnDestroy does not
 //          detach it.
 //   CookingStation (slot count = m_slots.Length):
 //          int AddItem(ItemDrop rawItem)   puts the item into the first free slot when a conversion's m_from
 //                                          matches it (same object or same name); returns the slot or -1.
 //          Update() (each engine frame) adds Time.deltaTime to each slot; after m_cookTime the slot holds m_to.
 //          ItemDrop GetSlotItem(int slot)  what the slot holds (raw or baked), null when empty.
-//          float GetSlotTime(int slot)     seconds the raw item has cooked (0 again once baked).
-//          ItemDrop TakeItem(int slot)     empties the slot and returns what it held.
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
@@ -61,9 +59,6 @@ public class StationExtension : MonoBehaviour
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     private void OnDestroy() => m_attachedStation = null;
-
-    /// <summary>The station this extension attached itself to, or null.</summary>
-    public CraftingStation GetAttachedStation() => m_attachedStation ? m_attachedStation : null;
 
     private void TryAttach()
     {
@@ -140,15 +135,6 @@ public class CookingStation : MonoBehaviour
     }
 
     public ItemDrop GetSlotItem(int slot) { EnsureSlots(); return m_slotItems[slot] ? m_slotItems[slot] : null; }
-    public float GetSlotTime(int slot) { EnsureSlots(); return m_slotTimes[slot]; }
-
-    public ItemDrop TakeItem(int slot)
-    {
-        ItemDrop item = GetSlotItem(slot);
-        m_slotItems[slot] = null;
-        m_slotTimes[slot] = 0f;
-        return item;
-    }
 
     private void Update()
     {

@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine (UnityEngine): a plain replacement with only the members the mod calls; not the real engine.
 // Meshes, renderers, materials, shaders, colliders, LODGroup, Camera (Render only clears its target), Light, RenderSettings.
 // Shaders are plain: `new Shader(name, ("_MainTex", ShaderPropertyType.Texture), ("_Color", ShaderPropertyType.Color), ...)`
-// declares the properties that Material.HasProperty and Shader.GetProperty* answer from; Shader.Find looks up live shaders by name.
+// declares the properties that Material.HasProperty and Shader.GetProperty* answer from.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -52,7 +52,6 @@ namespace UnityEngine
     public sealed class MeshFilter : Component
     {
         public Mesh sharedMesh { get; set; }
-        public Mesh mesh { get => sharedMesh; set => sharedMesh = value; }
     }
 
     public class Renderer : Component
@@ -62,7 +61,6 @@ namespace UnityEngine
         public bool enabled { get => isEnabled; set => isEnabled = value; }
         public Material sharedMaterial { get => mats.Length > 0 ? mats[0] : null; set => mats = new[] { value }; }
         public Material[] sharedMaterials { get => (Material[])mats.Clone(); set => mats = (Material[])(value ?? new Material[0]).Clone(); }
-        public Material material { get => sharedMaterial; set => sharedMaterial = value; }
 
         /// <summary>World-space box around the mesh bounds (zero size at the position when there is no mesh).</summary>
         public Bounds bounds
@@ -108,7 +106,6 @@ namespace UnityEngine
             this.name = name;
             props = properties ?? new (string, ShaderPropertyType)[0];
         }
-        public static Shader Find(string name) => Live().OfType<Shader>().FirstOrDefault(s => s.name == name);
         public int GetPropertyCount() => props.Length;
         public string GetPropertyName(int propertyIndex) => props[propertyIndex].name;
         public ShaderPropertyType GetPropertyType(int propertyIndex) => props[propertyIndex].type;
@@ -141,7 +138,6 @@ namespace UnityEngine
 
         public float GetFloat(string name) => floats.TryGetValue(name, out var v) ? v : 0f;
         public void SetFloat(string name, float value) => floats[name] = value;
-        public int GetInt(string name) => (int)GetFloat(name);
         public void SetInt(string name, int value) => floats[name] = value;
         public Color GetColor(string name) => colors.TryGetValue(name, out var v) ? v : Color.white;
         public void SetColor(string name, Color value) => colors[name] = value;
@@ -152,17 +148,13 @@ namespace UnityEngine
         public Vector2 GetTextureOffset(string name) => offsets.TryGetValue(name, out var v) ? v : Vector2.zero;
         public void SetTextureOffset(string name, Vector2 value) => offsets[name] = value;
 
-        public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
         public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
         public Vector2 mainTextureScale { get => GetTextureScale("_MainTex"); set => SetTextureScale("_MainTex", value); }
         public Vector2 mainTextureOffset { get => GetTextureOffset("_MainTex"); set => SetTextureOffset("_MainTex", value); }
 
         public void EnableKeyword(string keyword) => keywords.Add(keyword);
         public void DisableKeyword(string keyword) => keywords.Remove(keyword);
-        public bool IsKeywordEnabled(string keyword) => keywords.Contains(keyword);
-        public string[] shaderKeywords => keywords.ToArray();
         public void SetOverrideTag(string tag, string val) => tags[tag] = val;
-        public string GetTag(string tag, bool searchFallbacks) => tags.TryGetValue(tag, out var v) ? v : "";
     }
 
     public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
@@ -177,7 +169,6 @@ namespace UnityEngine
         public float farClipPlane { get; set; } = 1000f;
         public bool orthographic { get; set; }
         public float orthographicSize { get; set; } = 5f;
-        public float fieldOfView { get; set; } = 60f;
         public RenderTexture targetTexture { get; set; }
         /// <summary>No rasteriser: fills the target texture with the background colour.</summary>
         public void Render() { if (targetTexture) targetTexture.Fill(backgroundColor); }
@@ -187,7 +178,6 @@ namespace UnityEngine
     {
         public LightType type { get; set; } = LightType.Point;
         public float intensity { get; set; } = 1f;
-        public Color color { get; set; } = Color.white;
     }
 
     public sealed class RenderSettings : Object

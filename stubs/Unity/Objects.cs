@@ -50,18 +50,14 @@ namespace UnityEngine
         internal virtual void DestroyNow() => MarkDestroyed();
 
         public static void Destroy(Object obj) => DestroyImmediate(obj);
-        public static void Destroy(Object obj, float t) => DestroyImmediate(obj);
         public static void DestroyImmediate(Object obj) { if (!Dead(obj)) obj.DestroyNow(); }
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) => DestroyImmediate(obj);
 
         public static T[] FindObjectsByType<T>(FindObjectsSortMode sortMode) where T : Object =>
             Live().OfType<T>().Where(o => o is GameObject g ? g.activeInHierarchy : o is not Component c || c.gameObject.activeInHierarchy).ToArray();
 
         public static T Instantiate<T>(T original) where T : Object => Cloner.Clone(original, null, null, false);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => Cloner.Clone(original, parent, null, false);
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => Cloner.Clone(original, parent, null, worldPositionStays);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => Cloner.Clone(original, null, (position, rotation), false);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => Cloner.Clone(original, parent, (position, rotation), false);
     }
 
     /// <summary>Finds and calls Unity messages by name (private, protected or public; on the type or a base type).</summary>
@@ -108,7 +104,6 @@ namespace UnityEngine
         void Attach(Component c) { c.go = this; components.Add(c); }
 
         public Transform transform => trans;
-        public GameObject gameObject => this;
         public bool activeSelf => active;
         public bool activeInHierarchy => active && (trans.parentT == null || trans.parentT.gameObject.activeInHierarchy);
 
@@ -157,8 +152,6 @@ namespace UnityEngine
         internal static bool Match<T>(Component c) => c is T && !c.destroyed;
 
         public T GetComponent<T>() { foreach (var c in components) if (Match<T>(c)) return (T)(object)c; return default; }
-        public Component GetComponent(Type type) => components.FirstOrDefault(c => !c.destroyed && type.IsInstanceOfType(c));
-        public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
         public T[] GetComponents<T>() => components.Where(Match<T>).Cast<T>().ToArray();
 
         internal IEnumerable<GameObject> Tree(bool includeInactive)
@@ -174,11 +167,6 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive) =>
             Tree(includeInactive).SelectMany(g => g.components.ToArray()).Where(Match<T>).Cast<T>().ToArray();
-        public T GetComponentInParent<T>()
-        {
-            for (var t = trans; t != null; t = t.parentT) { var c = t.gameObject.GetComponent<T>(); if (c != null) return c; }
-            return default;
-        }
 
         internal override void DestroyNow()
         {
@@ -200,17 +188,10 @@ namespace UnityEngine
         public Transform transform => go?.transform;
         internal override string GetName() => go?.name ?? "";
         internal override void SetName(string value) => go.name = value;
-        public string tag { get => go.tag; set => go.tag = value; }
 
         public T GetComponent<T>() => go.GetComponent<T>();
-        public Component GetComponent(Type type) => go.GetComponent(type);
-        public bool TryGetComponent<T>(out T component) => go.TryGetComponent(out component);
-        public T[] GetComponents<T>() => go.GetComponents<T>();
         public T GetComponentInChildren<T>() => go.GetComponentInChildren<T>();
-        public T GetComponentInChildren<T>(bool includeInactive) => go.GetComponentInChildren<T>(includeInactive);
-        public T[] GetComponentsInChildren<T>() => go.GetComponentsInChildren<T>();
         public T[] GetComponentsInChildren<T>(bool includeInactive) => go.GetComponentsInChildren<T>(includeInactive);
-        public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
 
         internal void WakeOnce()
         {
@@ -232,7 +213,6 @@ namespace UnityEngine
     {
         internal bool isEnabled = true;
         public bool enabled { get => isEnabled; set => isEnabled = value; }
-        public bool isActiveAndEnabled => isEnabled && go != null && go.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour
@@ -264,11 +244,7 @@ namespace UnityEngine
         public Vector3 localScale { get; set; } = Vector3.one;
 
         public Transform parent { get => parentT; set => SetParent(value, true); }
-        public Transform root => parentT == null ? this : parentT.root;
-        public int childCount => children.Count;
-        public Transform GetChild(int index) => children[index];
         public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
-        public int GetSiblingIndex() => parentT == null ? 0 : parentT.children.IndexOf(this);
 
         public Vector3 position
         {
@@ -283,7 +259,6 @@ namespace UnityEngine
         public Vector3 lossyScale => parentT == null ? localScale : Vector3.Scale(parentT.lossyScale, localScale);
         public Vector3 right => rotation * Vector3.right;
         public Vector3 up => rotation * Vector3.up;
-        public Vector3 forward => rotation * Vector3.forward;
 
         public Vector3 TransformPoint(Vector3 p)
         {
@@ -297,8 +272,6 @@ namespace UnityEngine
             return new Vector3(Div(q.x, localScale.x), Div(q.y, localScale.y), Div(q.z, localScale.z));
         }
         static float Div(float a, float b) => b == 0 ? 0 : a / b;
-        public Vector3 TransformDirection(Vector3 d) => rotation * d;
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
 
         public void LookAt(Vector3 worldPosition) => LookAt(worldPosition, Vector3.up);
         public void LookAt(Vector3 worldPosition, Vector3 worldUp)
@@ -306,9 +279,7 @@ namespace UnityEngine
             var dir = worldPosition - position;
             if (dir.sqrMagnitude > 1e-10f) rotation = Quaternion.LookRotation(dir, worldUp);
         }
-        public void LookAt(Transform target) => LookAt(target.position);
 
-        public void SetParent(Transform p) => SetParent(p, true);
         public void SetParent(Transform p, bool worldPositionStays)
         {
             if (p is not null && p.destroyed) p = null;
@@ -457,13 +428,11 @@ namespace UnityEngine
         public static float time { get; internal set; }
         public static float unscaledTime { get; internal set; }
         public static int frameCount { get; internal set; }
-        public static float timeScale { get; set; } = 1f;
     }
 
     public static class Application
     {
         public static void Quit() => EngineHost.QuitRequested = true;
-        public static void Quit(int exitCode) => Quit();
     }
 
     public static class Resources

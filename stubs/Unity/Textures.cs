@@ -50,18 +50,14 @@ namespace UnityEngine
     public sealed class Texture2D : Texture
     {
         readonly bool mipChain;
-        bool readable = true;
-        public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) : this(width, height, textureFormat, mipChain, false) { }
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain, bool linear)
         {
             format = textureFormat; this.mipChain = mipChain; Resize(width, height);
         }
         public TextureFormat format { get; private set; }
-        public bool isReadable => readable;
         public override int mipmapCount => mipChain && Math.Max(w, h) > 0 ? 1 + (int)Math.Floor(Math.Log2(Math.Max(w, h))) : 1;
         internal void LoadPixels(int width, int height, byte[] rgba) { w = width; h = height; data = rgba; format = TextureFormat.RGBA32; }
-        public bool Reinitialize(int width, int height) { Resize(width, height); return true; }
 
         public Color GetPixel(int x, int y)
         {
@@ -86,14 +82,8 @@ namespace UnityEngine
             if (colors == null || colors.Length != w * h) throw new ArgumentException("Array size must be at least width*height");
             for (int i = 0; i < colors.Length; i++) Set(i % w, i / w, colors[i]);
         }
-        public void SetPixels32(Color32[] colors)
-        {
-            if (colors == null || colors.Length != w * h) throw new ArgumentException("Array size must be at least width*height");
-            for (int i = 0; i < colors.Length; i++) Set(i % w, i / w, colors[i]);
-        }
         public void Apply() { }
-        public void Apply(bool updateMipmaps) { }
-        public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { if (makeNoLongerReadable) readable = false; }
+        public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
 
         /// <summary>Copies the rect of RenderTexture.active (bottom-left origin) to (destX, destY).</summary>
         public void ReadPixels(Rect source, int destX, int destY)
@@ -105,7 +95,6 @@ namespace UnityEngine
                 for (int i = 0; i < rw; i++)
                     if (sx + i >= 0 && sy + j >= 0 && sx + i < src.width && sy + j < src.height) Set(destX + i, destY + j, src.Get(sx + i, sy + j));
         }
-        public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps) => ReadPixels(source, destX, destY);
     }
 
     public class RenderTexture : Texture
@@ -116,7 +105,6 @@ namespace UnityEngine
         public static RenderTexture GetTemporary(int width, int height) => new RenderTexture(width, height, 0);
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer) => new RenderTexture(width, height, depthBuffer);
         public static void ReleaseTemporary(RenderTexture temp) { if (temp) temp.MarkDestroyed(); }
-        public bool Create() => true;
         public void Release() { }
     }
 
@@ -138,7 +126,6 @@ namespace UnityEngine
     {
         public Texture2D texture { get; private set; }
         public Rect textureRect { get; private set; }
-        public Rect rect => textureRect;
         public Vector2 pivot { get; private set; }
         public float pixelsPerUnit { get; private set; }
         /// <summary>pivot is normalised (0.5, 0.5 = centre); Sprite.pivot reads back in pixels.</summary>

@@ -5,7 +5,6 @@ namespace UnityEngine.UI
     public class Image : MonoBehaviour
     {
         public Sprite sprite { get; set; }
-        public Color color { get; set; } = Color.white;
     }
 }
 
@@ -23,7 +22,6 @@ namespace TMPro
         public bool enableAutoSizing { get; set; }
         public TextWrappingModes textWrappingMode { get; set; } = TextWrappingModes.Normal;
         public TextOverflowModes overflowMode { get; set; } = TextOverflowModes.Overflow;
-        public UnityEngine.Color color { get; set; } = UnityEngine.Color.white;
     }
 
     public class TextMeshProUGUI : TMP_Text { }
