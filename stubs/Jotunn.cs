@@ -50,7 +50,7 @@ namespace Jotunn.Entities
     public class CustomLocalization
     {
         /// <summary>token is given without "$"; the game's Localize("$" + token) then gives translation in that language.</summary>
-        public void AddTranslation(in string language, in string token, in string translation) => Localization.instance.AddWord(language, token, translation);
+        public void AddTranslation(ref string language, ref string token, string translation) => Localization.instance.AddWord(language, token, translation);
     }
 }
 
