@@ -18,6 +18,7 @@ internal sealed class WorldRegression : MonoBehaviour
     private void Start()
     {
         List<string> checks = new List<string>();
+        object result;
         try
         {
             Vector3 origin = new Vector3(0, 0, 20);
@@ -39,14 +40,15 @@ internal sealed class WorldRegression : MonoBehaviour
             Destroy(strainer);
             if (attached.Count != 3 || attached.Exists(x => !x) || station.GetLevel(true) != 2) throw new Exception("AccessoryConnectionCleanup: " + attached.Count + " attached");
             checks.Add("Destroyed accessory dropped from the station's attached extensions; level unchanged");
-            File.WriteAllText(Environment.GetEnvironmentVariable("HEARTH_TABLE_SELFTEST_OUTPUT"), JsonConvert.SerializeObject(new { ok = true, checks }, Formatting.Indented));
+            result = new { ok = true, checks };
             Plugin.DiagnosticLog.LogInfo("HEARTH TABLE WORLD TEST PASS");
         }
         catch (Exception exception)
         {
-            File.WriteAllText(Environment.GetEnvironmentVariable("HEARTH_TABLE_SELFTEST_OUTPUT"), JsonConvert.SerializeObject(new { ok = false, checks, error = exception.ToString() }, Formatting.Indented));
+            result = new { ok = false, checks, error = exception.ToString() };
             Plugin.DiagnosticLog.LogError(exception);
         }
+        File.WriteAllText(Environment.GetEnvironmentVariable("HEARTH_TABLE_SELFTEST_OUTPUT"), JsonConvert.SerializeObject(result, Formatting.Indented));
         Application.Quit();
     }
 

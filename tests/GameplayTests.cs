@@ -53,6 +53,15 @@ public class GameplayTests : IClassFixture<Booted>
         player.GetFoods().Clear();
         foreach (StatusEffect effect in player.GetSEMan().GetStatusEffects().ToArray()) player.GetSEMan().RemoveStatusEffect(effect, false);
     }
+    /// <summary>Clears effects and foods, then starts Rested.</summary>
+    private SEMan StartRested()
+    {
+        ClearEffectsAndFoods();
+        SEMan seman = player.GetSEMan();
+        seman.AddStatusEffect(ObjectDB.instance.m_StatusEffects.OfType<SE_Rested>().Single(), true);
+        return seman;
+    }
+    private static ItemDrop.ItemData PlainBroth() => Item(Plugin.Data.foods.First(d => d.broth && string.IsNullOrEmpty(d.effect)).id);
     private static string InKorean(Func<string> read)
     {
         string before = Localization.instance.GetSelectedLanguage();
@@ -187,14 +196,10 @@ public class GameplayTests : IClassFixture<Booted>
     [Fact]
     public void J08_HeartyStrengthensRestedWhileBrothAndRestedLast()
     {
-        ClearEffectsAndFoods();
-        SEMan seman = player.GetSEMan();
-        SE_Rested rested = ObjectDB.instance.m_StatusEffects.OfType<SE_Rested>().Single();
+        SEMan seman = StartRested();
         float Regen(int kind) { float x = 1; if (kind == 0) seman.ModifyHealthRegen(ref x); else if (kind == 1) seman.ModifyStaminaRegen(ref x); else seman.ModifyEitrRegen(ref x); return x; }
-        seman.AddStatusEffect(rested, true);
         float[] plain = { Regen(0), Regen(1), Regen(2) };
-        Dish broth = Plugin.Data.foods.First(d => d.broth && string.IsNullOrEmpty(d.effect));
-        Assert.True(player.EatFood(Item(broth.id)));
+        Assert.True(player.EatFood(PlainBroth()));
         Host.Run(.1f);
         Assert.NotNull(seman.GetStatusEffect(Hearty.Hash));
         for (int kind = 0; kind < 3; kind++) Assert.Equal(plain[kind] + (plain[kind] - 1) * .25f, Regen(kind), 4);
@@ -206,7 +211,7 @@ public class GameplayTests : IClassFixture<Booted>
         Assert.Null(seman.GetStatusEffect(Hearty.Hash));
         Assert.Equal(plain[0], Regen(0), 4);
         // Rested ends while the broth lasts.
-        Assert.True(player.EatFood(Item(broth.id)));
+        Assert.True(player.EatFood(PlainBroth()));
         Host.Run(.1f);
         Assert.NotNull(seman.GetStatusEffect(Hearty.Hash));
         seman.RemoveStatusEffect(seman.GetStatusEffect(Hearty.RestedHash), false);
@@ -218,11 +223,8 @@ public class GameplayTests : IClassFixture<Booted>
     [Fact]
     public void HeartyNeedsALivingOwnerWithBrothTimeAndRested()
     {
-        ClearEffectsAndFoods();
-        SEMan seman = player.GetSEMan();
-        SE_Rested rested = ObjectDB.instance.m_StatusEffects.OfType<SE_Rested>().Single();
-        seman.AddStatusEffect(rested, true);
-        player.EatFood(Item(Plugin.Data.foods.First(d => d.broth && string.IsNullOrEmpty(d.effect)).id));
+        SEMan seman = StartRested();
+        player.EatFood(PlainBroth());
         Assert.True(Hearty.Active(player));
         player.m_health = 0;
         Assert.False(Hearty.Active(player));

@@ -94,16 +94,6 @@ public class Player : Character
     public Vector3 m_aimNormal = Vector3.up;
     public Piece m_aimPiece;
 
-    protected override void Awake()
-    {
-        base.Awake();
-        m_foods = new List<Food>();
-        m_knownMaterial = new HashSet<string>();
-        m_knownRecipes = new HashSet<string>();
-        m_knownStations = new HashSet<string>();
-        m_inventory = new Inventory(this);
-    }
-
     protected override void Update()
     {
         foreach (Food food in m_foods) food.m_time -= Time.deltaTime;

@@ -213,9 +213,7 @@ public static partial class GameWorld
 
     private static Material PieceMaterial(string name, Color color)
     {
-        Texture2D texture = new Texture2D(4, 4, TextureFormat.RGBA32, false) { name = name + "_d" };
-        for (int y = 0; y < 4; y++) for (int x = 0; x < 4; x++) texture.SetPixel(x, y, color);
-        texture.Apply();
+        Texture2D texture = SolidTexture(name + "_d", color, 4);
         Material material = new Material(s_pieceShader) { name = name + "_mat" };
         material.SetTexture("_MainTex", texture);
         material.SetColor("_Color", Color.white);
@@ -225,12 +223,17 @@ public static partial class GameWorld
 
     private static Sprite Icon(string name, Color32 color, int size)
     {
-        Texture2D texture = new Texture2D(size, size, TextureFormat.RGBA32, false) { name = name + "_icon" };
-        for (int y = 0; y < size; y++) for (int x = 0; x < size; x++) texture.SetPixel(x, y, color);
-        texture.Apply();
-        Sprite sprite = Sprite.Create(texture, new Rect(0, 0, size, size), new Vector2(.5f, .5f));
+        Sprite sprite = Sprite.Create(SolidTexture(name + "_icon", color, size), new Rect(0, 0, size, size), new Vector2(.5f, .5f));
         sprite.name = name;
         return sprite;
+    }
+
+    private static Texture2D SolidTexture(string name, Color color, int size)
+    {
+        Texture2D texture = new Texture2D(size, size, TextureFormat.RGBA32, false) { name = name };
+        for (int y = 0; y < size; y++) for (int x = 0; x < size; x++) texture.SetPixel(x, y, color);
+        texture.Apply();
+        return texture;
     }
 
     /// <summary>A cube of the given edge length centred on the origin: 24 vertices with normals and uv.</summary>

@@ -55,9 +55,9 @@ namespace UnityEngine
         public static T[] FindObjectsByType<T>(FindObjectsSortMode sortMode) where T : Object =>
             Live().OfType<T>().Where(o => o is GameObject g ? g.activeInHierarchy : o is not Component c || c.gameObject.activeInHierarchy).ToArray();
 
-        public static T Instantiate<T>(T original) where T : Object => Cloner.Clone(original, null, null, false);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => Cloner.Clone(original, parent, null, false);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => Cloner.Clone(original, null, (position, rotation), false);
+        public static T Instantiate<T>(T original) where T : Object => Cloner.Clone(original, null, null);
+        public static T Instantiate<T>(T original, Transform parent) where T : Object => Cloner.Clone(original, parent, null);
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => Cloner.Clone(original, null, (position, rotation));
     }
 
     /// <summary>Finds and calls Unity messages by name (private, protected or public; on the type or a base type).</summary>
@@ -315,7 +315,7 @@ namespace UnityEngine
     {
         const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
-        internal static T Clone<T>(T original, Transform parent, (Vector3 pos, Quaternion rot)? pose, bool worldStays) where T : Object
+        internal static T Clone<T>(T original, Transform parent, (Vector3 pos, Quaternion rot)? pose) where T : Object
         {
             if (!original) throw new ArgumentException("The Object you want to instantiate is null.");
             GameObject src = original as GameObject ?? (original as Component)?.gameObject;
@@ -340,11 +340,7 @@ namespace UnityEngine
             }
             var rt = root.transform;
             if (pose.HasValue) { rt.localPosition = pose.Value.pos; rt.localRotation = pose.Value.rot; }
-            if (parent != null)
-            {
-                var keep = pose.HasValue || worldStays;
-                rt.SetParent(parent, keep); // wakes the copy when it is active in hierarchy there
-            }
+            if (parent != null) rt.SetParent(parent, pose.HasValue); // wakes the copy when it is active in hierarchy there
             else root.Wake();
             return (T)map[original];
         }
