@@ -55,8 +55,8 @@ namespace HearthTable
                             ItemType = (int)s.m_itemType
                         };
                     });
-                // Recipes with no output item are dropped; Station is an empty string for recipes
-                // crafted without a station.
+                // Recipes with no output item are dropped, and ingredient slots with no item are
+                // skipped; Station is an empty string for recipes crafted without a station.
                 var recipes = ObjectDB.instance.m_recipes
                     .Where(r => r && r.m_item && !r.m_item.name.StartsWith("HT_"))
                     .Select(r => new
@@ -66,7 +66,7 @@ namespace HearthTable
                         Amount = r.m_amount,
                         MinStationLevel = r.m_minStationLevel,
                         Station = r.m_craftingStation ? r.m_craftingStation.name : "",
-                        Ingredients = r.m_resources.Select(i => new { Prefab = i.m_resItem.name, Amount = i.m_amount })
+                        Ingredients = r.m_resources.Where(i => i.m_resItem).Select(i => new { Prefab = i.m_resItem.name, Amount = i.m_amount })
                     })
                     .ToArray();
                 File.WriteAllText(Path.Combine(folder, "current-objectdb.json"),

@@ -29,17 +29,17 @@ namespace HearthTable
                 b.Tri("carrotCut134", p + rot * new Vector3(-.09f * s, 0f, 0f), at(0, j + 1), at(0, j));
             for (int i = 1; i < longitudinal - 1; i++)
             {
-                // This radius is 0.023 with +0.0012, close to the skin's own, so each line lies on
-                // the surface rather than floating above it.
-                float u = i / (float)longitudinal, r = 0.023f * Mathf.Pow(1f - u, 0.72f) + 0.0012f;
-                b.Rod("carrotLine134", p + rot * (new Vector3((u - .5f) * .18f, r * .92f, -r * .27f) * s), p + rot * (new Vector3((u - .5f) * .18f + .002f, r * .92f, r * .28f) * s), 0.0007f * s, 5);
+                // The skin's own radius and bow, at (0.96, ±0.28) of the radius, so each line lies
+                // on the surface rather than inside it.
+                float u = i / (float)longitudinal, r = 0.022f * Mathf.Pow(1f - u, 0.72f) + 0.0035f, bow = Mathf.Sin(u * Mathf.PI);
+                b.Rod("carrotLine134", p + rot * (new Vector3((u - .5f) * .18f, r * .96f + bow * .003f, -r * .28f + bow * .005f) * s), p + rot * (new Vector3((u - .5f) * .18f + .002f, r * .96f + bow * .003f, r * .28f + bow * .005f) * s), 0.0007f * s, 5);
             }
             for (int i = 0; i < 4; i++)
             {
                 // Glaze blobs sit at u = 0.15, 0.31, 0.47 and 0.63, all before the narrow tail,
-                // each raised 0.004 above the local radius.
-                float u = .15f + i * .16f, r = 0.023f * Mathf.Pow(1f - u, .72f) + .0012f;
-                b.Ellipsoid("carrotGlaze134", p + rot * (new Vector3((u - .5f) * .18f, r + .004f, .004f) * s), new Vector3(.023f, .0015f, .009f) * s, 8, 4);
+                // each raised 0.004 above the local skin.
+                float u = .15f + i * .16f, r = 0.022f * Mathf.Pow(1f - u, .72f) + .0035f, bow = Mathf.Sin(u * Mathf.PI);
+                b.Ellipsoid("carrotGlaze134", p + rot * (new Vector3((u - .5f) * .18f, r + bow * .003f + .004f, .004f + bow * .005f) * s), new Vector3(.023f, .0015f, .009f) * s, 8, 4);
             }
         }
 

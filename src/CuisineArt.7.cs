@@ -32,8 +32,8 @@ namespace HearthTable
                     Cut140(b, i % 5 == 0 ? "rawSlice198" : "rawMeat198", "rawMeat198", center,
                         P(0.013f, 0.007f, 0.009f), i * 51, 4);
                 }
-                // Two passes over the same strips; both use identical geometry, so the second pass
-                // lays a doubled copy of each strip.
+                // Two passes: the second turns its strips a quarter turn about y, across the
+                // first, so together they weave a lattice.
                 for (int axis = 0; axis < 2; axis++)
                     for (int strip = -3; strip <= 3; strip++)
                     {
@@ -43,9 +43,13 @@ namespace HearthTable
                         // Half-chord of a circle of radius 0.119 at offset z, so each strip ends
                         // at the circle's edge; at z = 0.096 the half length is about 0.070.
                         float half = Mathf.Sqrt(0.119f * 0.119f - z * z);
-                        // The y parameter is ignored, so both long edges of a strip sit at the
-                        // same height and only x drives the small wobble in height and z.
-                        Func<float, float, Vector3> corner = (x, y) => P(x, 0.059f + Mathf.Sin(x * 21f) * 0.0025f, z + Mathf.Sin(x * 17f) * 0.0025f);
+                        // x runs along the strip and y across it, setting its long edges 0.018
+                        // apart; x also drives the small wobble in height and across.
+                        Func<float, float, Vector3> corner = (x, y) =>
+                        {
+                            float across = z + y + Mathf.Sin(x * 17f) * 0.0025f, height = 0.059f + Mathf.Sin(x * 21f) * 0.0025f;
+                            return axis == 0 ? P(x, height, across) : P(across, height, -x);
+                        };
                         for (int j = 0; j < 14; j++)
                         {
                             // Each strip is cut into 14 equal segments along x so the sine wobble

@@ -265,7 +265,12 @@ namespace HearthTable
                 const float bentResponse = 1.9f;
                 return new Vector3(b.X(Mathf.Clamp(i + du, 0, 3)), Mathf.Lerp(center.y + .0175f, b.Y(j), Mathf.Pow(hand, bentResponse)), b.Z(Mathf.Clamp(j + dv, 0, 3)));
             }
-            for (int side = 0;side < 6;++side) for (int i = 0;i < 3;++i) for (int j = 0;j < 3;++j) { Func<int,int,Vector3> P2 = P; b.Quad(material, P2(i,j), P2(i+1,j), P2(i+1,j+1), P2(i,j+1)); }
+            for (int side = 0;side < 6;++side) {
+                // Each side turns the top lattice onto one face of the box, in the box's proportions.
+                Quaternion turn = side switch { 1 => Quaternion.Euler(180, 0, 0), 2 => Quaternion.Euler(0, 0, 90), 3 => Quaternion.Euler(0, 0, -90), 4 => Quaternion.Euler(90, 0, 0), 5 => Quaternion.Euler(-90, 0, 0), _ => Quaternion.identity };
+                Func<int,int,Vector3> P2 = (i, j) => { Vector3 q = P(i, j) - center; return center + Vector3.Scale(turn * new Vector3(q.x / size.x, q.y / size.y, q.z / size.z), size); };
+                for (int i = 0;i < 3;++i) for (int j = 0;j < 3;++j) b.Quad(material, P2(i,j), P2(i+1,j), P2(i+1,j+1), P2(i,j+1));
+            }
         }
 
         // Organic matter needs non-straight marks, not more primitives.

@@ -24,6 +24,8 @@ internal static class VanillaArtAudit {
         light.type=LightType.Directional;light.intensity=1.1f;
         // This changes the global ambient light and does not restore it afterwards.
         lightObject.transform.rotation=Quaternion.Euler(35,-40,0);RenderSettings.ambientLight=new(.55f,.55f,.55f);
+        // The camera and light go in the finally block, so a failed capture leaves neither behind.
+        try {
         foreach(string n in prefabs) {
             // Any missing reference prefab stops the whole capture instead of producing a partial
             // set.
@@ -63,6 +65,7 @@ internal static class VanillaArtAudit {
             if(item) {
                 Transform attach=prefab.transform.Find("attach");if(!attach)throw new($"No attach on audited food {n}");
                 var preview=UnityEngine.Object.Instantiate(attach.gameObject);preview.SetActive(true);
+                try {
                 // The preview is placed far off at 12000 on each axis so it is unlikely to share
                 // the frame with world geometry.
                 preview.transform.position=new(12000,12000,12000);var mr=preview.GetComponentsInChildren<Renderer>().Where(x=>x.enabled).ToArray();
@@ -74,10 +77,11 @@ internal static class VanillaArtAudit {
                 // 1.44 m view height leaves a margin.
                 camera.orthographicSize=Mathf.Max(b.size.x,Mathf.Max(b.size.y,b.size.z))*.72f;
                 var tex=CuisineArt.RenderTransparent(camera,512);File.WriteAllBytes(Path.Combine(root,$"{n}-model.png"),tex.EncodeToPNG());
-                UnityEngine.Object.DestroyImmediate(tex);UnityEngine.Object.DestroyImmediate(preview);
+                UnityEngine.Object.DestroyImmediate(tex);
+                } finally {UnityEngine.Object.DestroyImmediate(preview);}
             }
         }
         File.WriteAllText(Path.Combine(root,"audit.json"),Newtonsoft.Json.JsonConvert.SerializeObject(records,Newtonsoft.Json.Formatting.Indented));
-        UnityEngine.Object.DestroyImmediate(cameraObject);UnityEngine.Object.DestroyImmediate(lightObject);
+        } finally {UnityEngine.Object.DestroyImmediate(cameraObject);UnityEngine.Object.DestroyImmediate(lightObject);}
     }
 }

@@ -5,6 +5,7 @@ using System.Linq;
 using HarmonyLib;
 using HearthTable.Example;
 using Jotunn.Managers;
+using Newtonsoft.Json.Linq;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -389,6 +390,19 @@ public class GameplayTests : IClassFixture<Booted>
         InventoryGui.SetupRequirement(row.transform, new Piece.Requirement { m_resItem = PrefabManager.Instance.GetPrefab("Wood").GetComponent<ItemDrop>() }, player, true, 1);
         Assert.Equal((false, 18f, 18f, 18f, TextWrappingModes.Normal, TextOverflowModes.Overflow), (label.enableAutoSizing, label.fontSize, label.fontSizeMin, label.fontSizeMax, label.textWrappingMode, label.overflowMode));
         UnityEngine.Object.Destroy(row);
+    }
+
+    [Fact]
+    public void CatalogAuditSkipsAnEmptyIngredientSlot()
+    {
+        Recipe stock = ObjectDB.instance.m_recipes.First(r => r.m_item && !r.m_item.name.StartsWith("HT_"));
+        Piece.Requirement[] resources = stock.m_resources;
+        stock.m_resources = [.. resources, new Piece.Requirement { m_amount = 1 }];
+        string folder = Directory.CreateTempSubdirectory("hearth-table-").FullName;
+        try { CatalogAudit.Capture(folder); }
+        finally { stock.m_resources = resources; }
+        JToken listed = JObject.Parse(File.ReadAllText(Path.Combine(folder, "current-objectdb.json")))["Recipes"].First(r => (string)r["Name"] == stock.name);
+        Assert.Equal(resources.Select(r => r.m_resItem.name), listed["Ingredients"].Select(i => (string)i["Prefab"]));
     }
 
     [Fact]
