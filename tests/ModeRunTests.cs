@@ -63,11 +63,11 @@ public class ModeRunTests
         {
             string id = Path.GetFileNameWithoutExtension(obj);
             string[] lines = File.ReadAllLines(obj);
-            int vertices = lines.Count(l => l.StartsWith("v "));
+            string[] corners = lines.Where(l => l.StartsWith("v ")).ToArray();
+            int vertices = corners.Length;
             int[] indices = lines.Where(l => l.StartsWith("f ")).SelectMany(l => Regex.Matches(l, @"(\d+)/").Select(m => int.Parse(m.Groups[1].Value))).ToArray();
             Assert.True(vertices > 0 && indices.Length > 0 && indices.All(i => i >= 1 && i <= vertices), id);
             // No triangle is laid twice on the same corners.
-            string[] corners = lines.Where(l => l.StartsWith("v ")).ToArray();
             var triangles = lines.Where(l => l.StartsWith("f ")).Select(l => string.Join("|", Regex.Matches(l, @"(\d+)/").Select(m => corners[int.Parse(m.Groups[1].Value) - 1]))).ToList();
             Assert.True(triangles.Count == triangles.Distinct().Count(), id);
             Assert.True(File.Exists(Path.ChangeExtension(obj, ".mtl")), id);
