@@ -6,13 +6,13 @@ namespace HearthTable
     internal static partial class CuisineArt
     {
         private static Vector3 P(float x, float y, float z) { return new Vector3(x, y, z); }
-        private static void Vessel140(Builder b, float radius, float height, string liquid, string vessel, int sides = 28)
+        private static void Vessel(Builder b, float radius, float height, string liquid, string vessel, int sides = 28)
         {
             Bowl(b, Vector3.zero, radius, height, vessel, sides);
             // A thin disc is the liquid surface.
             Disc(b, liquid, P(0, height - .014f, 0), radius * .9f, .01f);
         }
-        private static void Cut140(Builder b, string skin, string face, Vector3 p, Vector3 size, float angle, int outline)
+        private static void Cut(Builder b, string skin, string face, Vector3 p, Vector3 size, float angle, int outline)
         {
             // Deliberately asymmetric outlines.
             Vector2[][] looks = { new[]{new Vector2(-.49f,-.31f),new Vector2(-.24f,-.49f),new Vector2(.38f,-.41f),new Vector2(.50f,-.12f),new Vector2(.39f,.42f),new Vector2(-.31f,.47f),new Vector2(-.48f,.18f)}, new[]{new Vector2(-.50f,-.26f),new Vector2(-.16f,-.43f),new Vector2(.45f,-.31f),new Vector2(.37f,.02f),new Vector2(.50f,.29f),new Vector2(-.12f,.43f),new Vector2(-.39f,.15f)}, new[]{new Vector2(-.49f,-.41f),new Vector2(.47f,-.27f),new Vector2(.21f,.09f),new Vector2(-.31f,.49f),new Vector2(-.46f,.21f)}, new[]{new Vector2(-.48f,-.28f),new Vector2(-.25f,-.46f),new Vector2(.04f,-.35f),new Vector2(.31f,-.48f),new Vector2(.49f,-.20f),new Vector2(.38f,.21f),new Vector2(.06f,.41f),new Vector2(-.20f,.31f),new Vector2(-.43f,.47f)} };
@@ -67,17 +67,17 @@ namespace HearthTable
                     b.Rod("fiber", st, en, Mathf.Min(size.x,size.z)*.009f, 5);
                 }
         }
-        private static void Ribbon140(Builder b, string m, Vector3 p, float length, float width, float turn, float bend, float lift)
+        private static void Ribbon(Builder b, string m, Vector3 p, float length, float width, float turn, float bend, float lift)
         {
             FoodRibbon(b, m, p, Quaternion.Euler(0, turn, 0), length, width, bend, lift);
         }
-        private static void Berry140(Builder b, string m, Vector3 p, float size) { b.Ellipsoid(m, p, P(size, size * .86f, size * .94f), 14, 9); }
-        private static void Slice140(Builder b, Vector3 p, float size, float turn, bool magic = false)
+        private static void Berry(Builder b, string m, Vector3 p, float size) { b.Ellipsoid(m, p, P(size, size * .86f, size * .94f), 14, 9); }
+        private static void MushroomSlice(Builder b, Vector3 p, float size, float turn, bool magic = false)
         {
             DetailedMushroom(b, p, Quaternion.Euler(0, turn, 0), size, magic);
         }
 
-        private static void Grain140(Builder b, Vector3 p, int count, float radius, float seed)
+        private static void Grains(Builder b, Vector3 p, int count, float radius, float seed)
         {
             for (int j = 0; j < count; j++)
             {

@@ -82,7 +82,7 @@ namespace HearthTable
             }
             else
             {
-                CoolingRack170(b);
+                CoolingRack(b);
                 Collider(root, new Vector3(0, .54f, 0), new Vector3(1.27f, .2f, .81f));
                 for (int e = -1; e <= 1; e += 2) Collider(root, new Vector3(e * .64f, .405f, 0), new Vector3(.14f, .045f, .24f));
                 for (int x = -1; x <= 1; x += 2) for (int z = -1; z <= 1; z += 2)
@@ -364,7 +364,7 @@ namespace HearthTable
             rt.Release(); Object.DestroyImmediate(rt);
             return transparency;
         }
-        static Material ClearHoney154(string key, Dictionary<string, Material> palette)
+        static Material ClearHoney(string key, Dictionary<string, Material> palette)
         {
             // One material is built per key and reused after that, so later changes to the
             // template do not reach materials already cached.

@@ -45,7 +45,7 @@ namespace HearthTable
 
 
         // Shared thin disc-shaped sheet of flatbread/mushroom-pancake.
-        private static void CookedSheet141(Builder b, string mat, Vector3 p, float rx, float rz, float thick, float seed)
+        private static void CookedSheet(Builder b, string mat, Vector3 p, float rx, float rz, float thick, float seed)
         {
             const int seg = 40;
             // Each sine term is driven by seed, so two sheets given different seeds get different
@@ -74,7 +74,7 @@ namespace HearthTable
         }
 
         // Geometry descriptions: Mushroom Pancake, Volcanic Galette and Meat Crêpe.
-        private static void MushroomJeon141(Builder b)
+        private static void MushroomJeon(Builder b)
         {
             // Two thin, mushroom-topped pancakes stacked with an offset.
             for (int l = 0; l < 2; l++)
@@ -82,35 +82,35 @@ namespace HearthTable
                 // With l = 0 and 1 the sheets sit at offsets ±0.05 and ±0.0455, and the second
                 // rises by 0.016, more than the 0.012 thickness, so they do not intersect.
                 Vector3 p = P((l - .5f) * .1f, .008f + l * .016f, (l - .5f) * .091f);
-                CookedSheet141(b, "pancake141", p, .103f, .084f, .012f, l * 2.1f);
+                CookedSheet(b, "pancake141", p, .103f, .084f, .012f, l * 2.1f);
                 for (int j = 0; j < 7; j++)
                 {
                     // A step of 2.4 rad, near the golden angle, spreads the seven pieces around
                     // the sheet without lining them up in rows.
                     float a = j * 2.4f, r = .022f + j % 3 * .018f;
                     Vector3 c = p + P(Mathf.Cos(a) * r, .012f, Mathf.Sin(a) * r);
-                    Cut140(b, "roast", "cut", c, P(.02f, .005f, .012f), j * 71, 3);
+                    Cut(b, "roast", "cut", c, P(.02f, .005f, .012f), j * 71, 3);
                 }
                 // Two slices side by side.
-                Slice140(b, p + P(-.032f, .012f, -.011f), .47f, 24 + l * 45);
-                Slice140(b, p + P(.026f, .013f, .022f), .43f, -53 + l * 28);
+                MushroomSlice(b, p + P(-.032f, .012f, -.011f), .47f, 24 + l * 45);
+                MushroomSlice(b, p + P(.026f, .013f, .022f), .43f, -53 + l * 28);
                 for (int j = 0; j < 6; j++)
                 {
                     float a = j * 1.07f + l;
                     // Radii 0.097 and 0.079 are just inside the sheet's 0.103 by 0.084, so these
                     // ribbons fringe the edge; -a·57 turns each roughly along the tangent.
-                    Ribbon140(b, "pancake141", p + P(Mathf.Cos(a) * .097f, .009f, Mathf.Sin(a) * .079f), .023f, .003f, -a * 57f, .004f, .001f);
+                    Ribbon(b, "pancake141", p + P(Mathf.Cos(a) * .097f, .009f, Mathf.Sin(a) * .079f), .023f, .003f, -a * 57f, .004f, .001f);
                 }
             }
         }
 
-        private static void VolcanicGalette141(Builder b)
+        private static void VolcanicGalette(Builder b)
         {
             // The base is the ready galette, not skin over a hidden item.
-            CookedSheet141(b, "pastry141", P(0, .006f, 0), .145f, .135f, .009f, .6f);
+            CookedSheet(b, "pastry141", P(0, .006f, 0), .145f, .135f, .009f, .6f);
             // The sauce layer is smaller than the pastry and starts at y = 0.017, above the
             // pastry's 0.006 + 0.009 top.
-            CookedSheet141(b, "sauce", P(0, .017f, 0), .103f, .093f, .008f, 1.8f);
+            CookedSheet(b, "sauce", P(0, .017f, 0), .103f, .093f, .008f, 1.8f);
             // Ring k = 0 to 3 walks the folded crust: out at 0.141, up to a peak of 0.049 at k =
             // 2, then back in and down to 0.088, 0.035.
             Func<float, int, Vector3> rim = (a, k) =>
@@ -125,16 +125,16 @@ namespace HearthTable
             {
                 float a = j * 2.4f;
                 Vector3 c = P(Mathf.Cos(a) * (.022f + j % 3 * .021f), .034f + j % 2 * .006f, Mathf.Sin(a) * (.022f + j % 3 * .019f));
-                Ribbon140(b, "roast", c, .068f, .027f, j * 53, .014f, .014f);
-                Ribbon140(b, "cut", c + P(.002f, .005f, 0), .042f, .005f, j * 53, .009f, .005f);
+                Ribbon(b, "roast", c, .068f, .027f, j * 53, .014f, .014f);
+                Ribbon(b, "cut", c + P(.002f, .005f, 0), .042f, .005f, j * 53, .009f, .005f);
             }
-            Fern140(b, P(.008f, .04f, .013f), 32, .43f);
+            Fern(b, P(.008f, .04f, .013f), 32, .43f);
             // Each rod runs from the outer rim ring 0.11 rad around to the crust peak, five evenly
             // spaced pleats.
             for (int j = 0; j < 5; j++) { var a = j * Mathf.PI * 2 / 5 + .09f; b.Rod("crust", rim(a, 0), rim(a + .11f, 2), .0014f, 6); }
         }
 
-        private static void MeatCrepe141(Builder b)
+        private static void MeatCrepe(Builder b)
         {
             // Cylinders, not a boxed lattice: a rolled crêpe skin with a visible seam.
             for (int l = 0; l < 2; l++)
@@ -167,7 +167,7 @@ namespace HearthTable
                         // The ±0.001 push sets the filling just outside the cap, and the rolls at
                         // ±0.002 sit further out, so neither fights the cap for depth.
                         Vector3 s = c + rot * P(e == 0 ? -.001f : .001f, Mathf.Sin(a) * .022f * r, Mathf.Cos(a) * .04f * r);
-                        Cut140(b, j % 3 == 0 ? "mushroomCut134" : "cut", j % 3 == 0 ? "mushroomCut134" : "cut", s, P(.004f, .007f, .011f), l == 0 ? -13 : 12, j);
+                        Cut(b, j % 3 == 0 ? "mushroomCut134" : "cut", j % 3 == 0 ? "mushroomCut134" : "cut", s, P(.004f, .007f, .011f), l == 0 ? -13 : 12, j);
                     }
                     for (int j = 0; j < 50; j++)
                     {
@@ -189,7 +189,7 @@ namespace HearthTable
                 }
             }
         }
-        private static void VineJelly141(Builder b)
+        private static void VineJelly(Builder b)
         {
             // Dome: a rippled jelly mold rising from a flat base and rounding inward to its top.
             float[] rr = { 0, .086f, .109f, .111f, .101f, .091f, .077f, .04f, 0 }, y = { .007f, .007f, .018f, .033f, .075f, .105f, .121f, .126f, .128f };
@@ -206,10 +206,10 @@ namespace HearthTable
             }
             // j % 3 and j / 3 put three berries in one row and two in the next on the top at y =
             // 0.131.
-            for (int j = 0; j < 5; j++) Berry140(b, "berry", P((j % 3 - 1) * .022f, .131f, (j / 3 - .5f) * .026f), .018f);
+            for (int j = 0; j < 5; j++) Berry(b, "berry", P((j % 3 - 1) * .022f, .131f, (j / 3 - .5f) * .026f), .018f);
         }
         
-        private static void HoneySkin153(Builder b, string material, Func<float, float, Vector3> at, int nu, int nv)
+        private static void HoneySkin(Builder b, string material, Func<float, float, Vector3> at, int nu, int nv)
         {
             Func<float, float, Vector3> n = (u, v) =>
             {
@@ -245,7 +245,7 @@ namespace HearthTable
                 }
         }
 
-        private static void HoneyPuddle155(Builder b, Vector3 p, float rx, float rz, int seed)
+        private static void HoneyPuddle(Builder b, Vector3 p, float rx, float rz, int seed)
         {
             Func<float, float, Vector3> puddle = (u, v) =>
             {
@@ -254,13 +254,13 @@ namespace HearthTable
                 // lies flat on the plate.
                 return p + P(Mathf.Cos(a) * rx * v * r, .003f * Mathf.Pow(Mathf.Max(0f, 1 - v * v), .55f), Mathf.Sin(a) * rz * v * r);
             };
-            HoneySkin153(b, "honeyDense154", puddle, 48, 12);
+            HoneySkin(b, "honeyDense154", puddle, 48, 12);
             // The gleam patch reuses the puddle shape over a small u and v window, raised 0.00035
             // so it draws above the dense honey.
-            HoneySkin153(b, "honeyGleam154", (u, v) => puddle(.08f + u * .24f, .84f + v * .06f * Mathf.Sin(u * Mathf.PI)) + Vector3.up * .00035f, 20, 4);
+            HoneySkin(b, "honeyGleam154", (u, v) => puddle(.08f + u * .24f, .84f + v * .06f * Mathf.Sin(u * Mathf.PI)) + Vector3.up * .00035f, 20, 4);
         }
 
-        private static void HoneyCarrots153(Builder b)
+        private static void HoneyCarrots(Builder b)
         {
             // Three whole carrots, each with a honey coat over its upper skin.
             for (int k = 0; k < 3; k++)
@@ -286,18 +286,18 @@ namespace HearthTable
                     float inner = .0006f + .0018f * Mathf.Sqrt(Mathf.Max(0, cut)) * (.72f + .28f * Mathf.Sin(q * 25f + a * 3f));
                     return p + rot * (P((q - .5f) * .18f, Mathf.Sin(a) * (r + inner) + Mathf.Sin(q * Mathf.PI) * .003f, Mathf.Cos(a) * (r + inner) + Mathf.Sin(q * Mathf.PI) * .005f) * s);
                 };
-                HoneySkin153(b, "carrotHoney153", skin, 36, 20);
-                HoneySkin153(b, "honeyGleam154", (u, v) => skin(.20f + u * .42f, .38f + v * .065f * Mathf.Sin(u * Mathf.PI)) + Vector3.up * .00035f, 26, 5);
+                HoneySkin(b, "carrotHoney153", skin, 36, 20);
+                HoneySkin(b, "honeyGleam154", (u, v) => skin(.20f + u * .42f, .38f + v * .065f * Mathf.Sin(u * Mathf.PI)) + Vector3.up * .00035f, 26, 5);
                 // A second, smaller glaze slick further along the back.
-                HoneySkin153(b, "honeyGleam154", (u, v) => skin(.70f + u * .10f, .42f + v * .043f * Mathf.Sin(u * Mathf.PI)) + Vector3.up * .00035f, 10, 4);
+                HoneySkin(b, "honeyGleam154", (u, v) => skin(.70f + u * .10f, .42f + v * .043f * Mathf.Sin(u * Mathf.PI)) + Vector3.up * .00035f, 10, 4);
                 // Glaze pooled on the plate beside the carrot.
-                HoneyPuddle155(b, p + rot * P(-.02f, -p.y + .004f, .018f), .043f * s, .013f * s, seed);
+                HoneyPuddle(b, p + rot * P(-.02f, -p.y + .004f, .018f), .043f * s, .013f * s, seed);
             }
             // A cut carrot piece in front.
-            Cut140(b, "carrotSkin134", "carrotCut134", P(.082f, .017f, .077f), P(.043f, .027f, .035f), 21, 2);
+            Cut(b, "carrotSkin134", "carrotCut134", P(.082f, .017f, .077f), P(.043f, .027f, .035f), 21, 2);
         }
 
-        private static void HoneyMushrooms153(Builder b)
+        private static void HoneyMushrooms(Builder b)
         {
             // Three whole mushrooms, each cap under a thin honey coat, plus one slice.
             for (int m = 0; m < 3; m++)
@@ -315,11 +315,11 @@ namespace HearthTable
                     float thin = .0006f + .0018f * Mathf.Sin(v * Mathf.PI * .92f) * (.75f + .25f * Mathf.Sin(a * 3 + v * 8));
                     return p + P(Mathf.Cos(a) * rd, y + thin, Mathf.Sin(a) * rd) * s;
                 };
-                HoneySkin153(b, "mushroomHoney153", skin, 56, 18);
-                HoneySkin153(b, "honeyGleam154", (u, v) => skin(.18f + u * .22f, .48f + v * .075f * Mathf.Sin(u * Mathf.PI)) + Vector3.up * .0004f, 26, 5);
-                HoneySkin153(b, "honeyGleam154", (u, v) => skin(.57f + u * .065f, .72f + v * .065f * Mathf.Sin(u * Mathf.PI)) + Vector3.up * .0004f, 12, 4);
+                HoneySkin(b, "mushroomHoney153", skin, 56, 18);
+                HoneySkin(b, "honeyGleam154", (u, v) => skin(.18f + u * .22f, .48f + v * .075f * Mathf.Sin(u * Mathf.PI)) + Vector3.up * .0004f, 26, 5);
+                HoneySkin(b, "honeyGleam154", (u, v) => skin(.57f + u * .065f, .72f + v * .065f * Mathf.Sin(u * Mathf.PI)) + Vector3.up * .0004f, 12, 4);
                 // Dense honey patch on one side under the cap.
-                HoneySkin153(b, "honeyDense154", (u, v) =>
+                HoneySkin(b, "honeyDense154", (u, v) =>
                 {
                     float a = .70f + (u - .5f) * (.65f - .37f * v), h = .044f - v * .017f;
                     // Mapping height to radius on the cap's side keeps the patch against its
@@ -328,9 +328,9 @@ namespace HearthTable
                     rd += .001f + .002f * Mathf.Sin(u * Mathf.PI) * Mathf.Sin(v * Mathf.PI);
                     return p + P(Mathf.Cos(a) * rd, h, Mathf.Sin(a) * rd) * s;
                 }, 18, 14);
-                HoneyPuddle155(b, p + P(.005f, -p.y + .004f, .017f), .037f * s, .024f * s, seed + 3);
+                HoneyPuddle(b, p + P(.005f, -p.y + .004f, .017f), .037f * s, .024f * s, seed + 3);
             }
-            Slice140(b, P(-.043f, .025f, .072f), .6f, -25f);
+            MushroomSlice(b, P(-.043f, .025f, .072f), .6f, -25f);
         }
     }
 }

@@ -14,35 +14,35 @@ internal static partial class CuisineArt
     {
         switch (id)
         {
-            // Each dish label carries two numbers that match the first two Vessel140 arguments,
+            // Each dish label carries two numbers that match the first two Vessel arguments,
             // where a vessel is used; most other dishes keep their pieces inside roughly that
             // footprint.
             case 23: // Brown Stew 0.144, 0.119
-                Vessel140(b, .144f, .119f, "stewGold", "stoneBowl134", 28);
+                Vessel(b, .144f, .119f, "stewGold", "stoneBowl134", 28);
                 // Lays four cuts on a 2x2 grid: i % 2 picks the column and integer i / 2 the row,
                 // so offsets are -.5 or +.5 of the spacing, e.g. i = 3 gives (.051, .043).
-                for (int i = 0; i < 4; i++) Cut140(b, "roast", "cut", P((i % 2 - .5f) * .102f, .116f, (i / 2 - .5f) * .086f), P(.072f, .028f, .068f), i * 47 - 10, 1);
-                for (int i = 0; i < 4; i++) Ribbon140(b, "pale", P((i - 1.5f) * .034f, .127f, .007f), .092f, .006f, i * 23, .031f, .005f);
-                Slice140(b, P(-.007f, .128f, -.07f), .57f, 70f, false);
+                for (int i = 0; i < 4; i++) Cut(b, "roast", "cut", P((i % 2 - .5f) * .102f, .116f, (i / 2 - .5f) * .086f), P(.072f, .028f, .068f), i * 47 - 10, 1);
+                for (int i = 0; i < 4; i++) Ribbon(b, "pale", P((i - 1.5f) * .034f, .127f, .007f), .092f, .006f, i * 23, .031f, .005f);
+                MushroomSlice(b, P(-.007f, .128f, -.07f), .57f, 70f, false);
                 return true;
             case 24: // Onion Soup 0.124, 0.097
-                Vessel140(b, .124f, .097f, "broth", "clay", 26);
+                Vessel(b, .124f, .097f, "broth", "clay", 26);
                 for (int i = 0; i < 13; i++)
                 {
                     // A step of 1.97 radians per ribbon scatters the 13 onion rings around the
                     // bowl instead of spacing them evenly, and alternate ribbons sit .005 higher
                     // to avoid flat overlap.
                     var a = i * 1.97f;
-                    Ribbon140(b, i % 3 == 0 ? "onionGlaze134" : "pale", P(Mathf.Cos(a) * .046f, .09f + i % 2 * .005f, Mathf.Sin(a) * .043f), .064f + i % 2 * .013f, .006f, i * 57, .024f, .005f);
+                    Ribbon(b, i % 3 == 0 ? "onionGlaze134" : "pale", P(Mathf.Cos(a) * .046f, .09f + i % 2 * .005f, Mathf.Sin(a) * .043f), .064f + i % 2 * .013f, .006f, i * 57, .024f, .005f);
                 }
-                Ribbon140(b, "glazeHoney", P(-.015f, .097f, .024f), .058f, .004f, 54f, .016f, .001f);
+                Ribbon(b, "glazeHoney", P(-.015f, .097f, .024f), .058f, .004f, 54f, .016f, .001f);
                 return true;
             case 25: // Roasted Ribs 0.176, 0.078
-                Vessel140(b, .176f, .078f, "sauce", "stoneBowl134", 30);
-                Cut140(b, "roast", "roast", P(-.061f, .108f, -.022f), P(.124f, .101f, .126f), -21, 3);
-                Cut140(b, "roast", "cut", P(.064f, .098f, .015f), P(.116f, .068f, .157f), 12, 2);
-                Ribbon140(b, "sauce", P(.053f, .134f, .011f), .089f, .016f, 71f, .014f, .003f);
-                for (int i = 0; i < 5; i++) Berry140(b, "gold", P(-.04f + i * .017f, .081f, .11f + i % 2 * .008f), .014f);
+                Vessel(b, .176f, .078f, "sauce", "stoneBowl134", 30);
+                Cut(b, "roast", "roast", P(-.061f, .108f, -.022f), P(.124f, .101f, .126f), -21, 3);
+                Cut(b, "roast", "cut", P(.064f, .098f, .015f), P(.116f, .068f, .157f), 12, 2);
+                Ribbon(b, "sauce", P(.053f, .134f, .011f), .089f, .016f, 71f, .014f, .003f);
+                for (int i = 0; i < 5; i++) Berry(b, "gold", P(-.04f + i * .017f, .081f, .11f + i % 2 * .008f), .014f);
                 return true;
             case 26: // Hand-made Mince 0.153, 0.119
                 for (int i = 0; i < 4; i++)
@@ -53,17 +53,17 @@ internal static partial class CuisineArt
                     var a = i * 1.63f;
                     var p = P(Mathf.Cos(a) * .069f, .049f, Mathf.Sin(a) * .061f);
                     b.Ellipsoid("roast", p, P(.098f, .086f, .092f), 18, 12);
-                    for (int j = 0; j < 3; j++) Cut140(b, "cream", "cream", p + P((j - 1) * .013f, .041f, .006f), P(.005f, .004f, .008f), j * 34, 3);
+                    for (int j = 0; j < 3; j++) Cut(b, "cream", "cream", p + P((j - 1) * .013f, .041f, .006f), P(.005f, .004f, .008f), j * 34, 3);
                 }
-                Cut140(b, "roast", "cut", P(.003f, .025f, .091f), P(.102f, .034f, .056f), -12, 0);
-                for (int i = 0; i < 9; i++) Cut140(b, "cream", "cream", P(-.031f + i * .008f, .042f, .087f + i % 2 * .007f), P(.005f, .003f, .004f), i * 29, 2);
+                Cut(b, "roast", "cut", P(.003f, .025f, .091f), P(.102f, .034f, .056f), -12, 0);
+                for (int i = 0; i < 9; i++) Cut(b, "cream", "cream", P(-.031f + i * .008f, .042f, .087f + i % 2 * .007f), P(.005f, .003f, .004f), i * 29, 2);
                 return true;
             case 27: // Scotch Fillet 0.153, 0.101
-                Vessel140(b, .153f, .101f, "stewGold", "clay", 30);
-                Grain140(b, P(0, .092f, 0), 48, .115f, 1.9f);
-                Cut140(b, "roast", "cut", P(-.061f, .107f, .019f), P(.096f, .047f, .068f), 30, 3);
-                Cut140(b, "roast", "cut", P(.046f, .108f, -.026f), P(.104f, .052f, .083f), -16, 0);
-                for (int i = 0; i < 4; i++) Berry140(b, "gold", P(.067f - i * .023f, .098f, .068f + i % 2 * .012f), .018f);
+                Vessel(b, .153f, .101f, "stewGold", "clay", 30);
+                Grains(b, P(0, .092f, 0), 48, .115f, 1.9f);
+                Cut(b, "roast", "cut", P(-.061f, .107f, .019f), P(.096f, .047f, .068f), 30, 3);
+                Cut(b, "roast", "cut", P(.046f, .108f, -.026f), P(.104f, .052f, .083f), -16, 0);
+                for (int i = 0; i < 4; i++) Berry(b, "gold", P(.067f - i * .023f, .098f, .068f + i % 2 * .012f), .018f);
                 return true;
             case 28: // Steamed Bun 0.144, 0.115
                 // Two buns are offset diagonally by half of (.127, .049) each way; the seven
@@ -75,11 +75,11 @@ internal static partial class CuisineArt
                     for (int j = 0; j < 7; j++)
                     {
                         var a = j * Mathf.PI * 2f / 7f;
-                        Ribbon140(b, "split", p + P(Mathf.Cos(a) * .028f, .047f, Mathf.Sin(a) * .028f), .036f, .003f, -a * Mathf.Rad2Deg, .004f, .006f);
+                        Ribbon(b, "split", p + P(Mathf.Cos(a) * .028f, .047f, Mathf.Sin(a) * .028f), .036f, .003f, -a * Mathf.Rad2Deg, .004f, .006f);
                     }
                 }
-                Cut140(b, "doughSoft", "cream", P(.095f, .017f, .099f), P(.083f, .035f, .049f), -23, 2);
-                Berry140(b, "gold", P(.095f, .035f, .1f), .015f);
+                Cut(b, "doughSoft", "cream", P(.095f, .017f, .099f), P(.083f, .035f, .049f), -23, 2);
+                Berry(b, "gold", P(.095f, .035f, .1f), .015f);
                 return true;
             case 29: // Meat Pie 0.157, 0.119
                 // Lathe profile: the radii and heights arrays must be the same length, and the
@@ -87,61 +87,61 @@ internal static partial class CuisineArt
                 b.Lathe("crust", P(-.028f, 0, -.022f), new[] { 0f, .115f, .123f, .116f, .087f, 0f }, new[] { .005f, .005f, .028f, .072f, .099f, .104f }, 28);
                 for (int i = 0; i < 5; i++)
                 {
-                    Ribbon140(b, "crust", P(-.078f + i * .025f, .099f, -.017f), .143f, .012f, 38, .002f, .003f);
-                    Ribbon140(b, "crust", P(-.078f + i * .025f, .105f, -.017f), .142f, .01f, -42, .002f, .003f);
+                    Ribbon(b, "crust", P(-.078f + i * .025f, .099f, -.017f), .143f, .012f, 38, .002f, .003f);
+                    Ribbon(b, "crust", P(-.078f + i * .025f, .105f, -.017f), .142f, .01f, -42, .002f, .003f);
                 }
-                Cut140(b, "crust", "darkcut", P(.077f, .038f, .098f), P(.149f, .068f, .087f), -18, 2);
-                for (int i = 0; i < 5; i++) Cut140(b, "cut", "cut", P(.045f + i * .016f, .071f, .096f + i % 2 * .012f), P(.014f, .006f, .013f), i * 37, 1);
+                Cut(b, "crust", "darkcut", P(.077f, .038f, .098f), P(.149f, .068f, .087f), -18, 2);
+                for (int i = 0; i < 5; i++) Cut(b, "cut", "cut", P(.045f + i * .016f, .071f, .096f + i % 2 * .012f), P(.014f, .006f, .013f), i * 37, 1);
                 return true;
             case 30: // Bloodworm Toast 0.217, 0.107
-                Cut140(b, "bloodCrust", "bloodGrain", P(-.036f, .058f, -.041f), P(.217f, .106f, .096f), 7, 0);
+                Cut(b, "bloodCrust", "bloodGrain", P(-.036f, .058f, -.041f), P(.217f, .106f, .096f), 7, 0);
                 for (int i = 0; i < 3; i++)
                 {
                     // Each toast slice steps right, slightly up and forward, so the three slices
                     // fan out and overlap; the grain sits .014 above the centre of each slice.
                     var p = P(-.004f + i * .034f, .02f + i * .005f, .037f + i * .038f);
-                    Cut140(b, "bloodCrust", "bloodGrain", p, P(.179f, .028f, .050f), 7, 0);
-                    Grain140(b, p + Vector3.up * .014f, 15, .022f, i);
+                    Cut(b, "bloodCrust", "bloodGrain", p, P(.179f, .028f, .050f), 7, 0);
+                    Grains(b, p + Vector3.up * .014f, 15, .022f, i);
                 }
                 for (int i = 0; i < 12; i++)
-                    Cut140(b, "cream", "cream", P(-.117f + i * .014f, .110f, -.041f + i % 2 * .009f), P(.004f, .002f, .004f), i * 33, 3);
+                    Cut(b, "cream", "cream", P(-.117f + i * .014f, .110f, -.041f + i % 2 * .009f), P(.004f, .002f, .004f), i * 33, 3);
                 return true;
             case 31: // Root Soup 0.161, 0.088
-                Vessel140(b, .161f, .088f, "creamSoup134", "stoneBowl134", 28);
-                for (int i = 0; i < 6; i++) Ribbon140(b, "cut", P(-.059f + i * .023f, .091f, Mathf.Sin(i * 1.3f) * .042f), .109f, .029f, i * 17 - 44, .033f, .017f);
-                Slice140(b, P(.075f, .096f, -.038f), .82f, 71f, false);
-                Slice140(b, P(-.081f, .098f, .044f), .74f, -51f, false);
-                for (int i = 0; i < 3; i++) Cut140(b, "carrotSkin134", "carrotCut134", P(.057f - i * .024f, .091f, .093f), P(.012f, .013f, .053f), 26, 1);
+                Vessel(b, .161f, .088f, "creamSoup134", "stoneBowl134", 28);
+                for (int i = 0; i < 6; i++) Ribbon(b, "cut", P(-.059f + i * .023f, .091f, Mathf.Sin(i * 1.3f) * .042f), .109f, .029f, i * 17 - 44, .033f, .017f);
+                MushroomSlice(b, P(.075f, .096f, -.038f), .82f, 71f, false);
+                MushroomSlice(b, P(-.081f, .098f, .044f), .74f, -51f, false);
+                for (int i = 0; i < 3; i++) Cut(b, "carrotSkin134", "carrotCut134", P(.057f - i * .024f, .091f, .093f), P(.012f, .013f, .053f), 26, 1);
                 return true;
             case 32: // Mushroom Jeon 0.161, 0.108
-                MushroomJeon141(b);
+                MushroomJeon(b);
                 return true;
             case 33: // Earth Egg 0.144, 0.137
-                Souffle195(b);
+                Souffle(b);
                 return true;
             case 34: // Millet Porridge 0.143, 0.083
-                Vessel140(b, .143f, .083f, "magePorridge134", "clay", 30);
-                Grain140(b, P(0, .075f, 0), 73, .114f, 2.1f);
-                Slice140(b, P(-.028f, .083f, .009f), 1.1f, -22f, true);
-                Slice140(b, P(.067f, .079f, -.052f), .58f, 79f, true);
-                Ribbon140(b, "mushroomSoup", P(.017f, .080f, .067f), .095f, .004f, 21f, .022f, .002f);
+                Vessel(b, .143f, .083f, "magePorridge134", "clay", 30);
+                Grains(b, P(0, .075f, 0), 73, .114f, 2.1f);
+                MushroomSlice(b, P(-.028f, .083f, .009f), 1.1f, -22f, true);
+                MushroomSlice(b, P(.067f, .079f, -.052f), .58f, 79f, true);
+                Ribbon(b, "mushroomSoup", P(.017f, .080f, .067f), .095f, .004f, 21f, .022f, .002f);
                 return true;
             case 35: // Greydwarf Mushroom Soup 0.113, 0.085
                 // This vessel height is .069, while the label says .085, so the shown pieces sit
                 // near .073 to fit the shallower bowl.
-                Vessel140(b, .113f, .069f, "mushroomSoup", "clay", 24);
+                Vessel(b, .113f, .069f, "mushroomSoup", "clay", 24);
                 for (int i = 0; i < 3; i++)
                 {
                     var p = P((i - 1) * .048f, .073f, (i % 2 - .5f) * .044f);
-                    Slice140(b, p, .89f, i * 77, true);
-                    Ribbon140(b, "glazeHoney", p + P(0, .010f, .007f), .049f, .006f, i * 77, .012f, .002f);
+                    MushroomSlice(b, p, .89f, i * 77, true);
+                    Ribbon(b, "glazeHoney", p + P(0, .010f, .007f), .049f, .006f, i * 77, .012f, .002f);
                 }
                 return true;
             case 36: // Seasalt Salad 0.157, 0.137
-                ColdSalad152(b);
+                ColdSalad(b);
                 return true;
             case 37: // Volcanic Galette 0.145, 0.088
-                VolcanicGalette141(b);
+                VolcanicGalette(b);
                 return true;
             case 38: // Sizzling Cutlet 0.255, 0.079
                 for (int i = 0; i < 6; i++)
@@ -151,53 +151,53 @@ internal static partial class CuisineArt
                     // minus t).
                     float t = -.30f + i * .310f;
                     var p = P(Mathf.Cos(t) * .115f - .059f, .033f + i * .001f, Mathf.Sin(t) * .097f - .031f);
-                    Cut140(b, "roast", "roast", p, P(.072f - i * .005f, .057f - i * .005f, .083f - i * .008f), -t * Mathf.Rad2Deg + 90f, 1);
+                    Cut(b, "roast", "roast", p, P(.072f - i * .005f, .057f - i * .005f, .083f - i * .008f), -t * Mathf.Rad2Deg + 90f, 1);
                 }
                 for (int i = 0; i < 4; i++)
-                    Ribbon140(b, "berryReduction134", P(-.058f + i * .029f, .040f, .043f), .055f, .008f, 35f, .015f, .003f);
-                Fern140(b, P(-.103f, .018f, -.023f), 64, .9f);
+                    Ribbon(b, "berryReduction134", P(-.058f + i * .029f, .040f, .043f), .055f, .008f, 35f, .015f, .003f);
+                Fern(b, P(-.103f, .018f, -.023f), 64, .9f);
                 return true;
             case 39: // Tangled Loops 0.263, 0.137
-                Tube140(b, "sausageSkin134", P(-.024f, .043f, -.040f), .264f, .033f, .034f, -13, true);
-                Tube140(b, "sausageSkin134", P(.018f, .043f, .046f), .198f, .034f, -.028f, -9, false);
+                Tube(b, "sausageSkin134", P(-.024f, .043f, -.040f), .264f, .033f, .034f, -13, true);
+                Tube(b, "sausageSkin134", P(.018f, .043f, .046f), .198f, .034f, -.028f, -9, false);
                 b.Rod("sausageSkin134", P(.116f, .043f, .046f), P(.135f, .040f, .035f), .010f, 9);
                 Disc(b, "sausageSkin134", P(.115f, .009f, .096f), .043f, .024f);
                 Disc(b, "darkcut", P(.115f, .034f, .096f), .037f, .006f);
                 // A step of 2.4 radians is close to the golden angle, so the eight toppings spread
                 // evenly over the small disc without lining up.
-                for (int i = 0; i < 8; i++) Cut140(b, i % 2 == 0 ? "cream" : "berry", "cut", P(.115f + Mathf.Cos(i * 2.4f) * .023f, .041f, .096f + Mathf.Sin(i * 2.4f) * .023f), P(.007f, .003f, .006f), i * 37, 3);
+                for (int i = 0; i < 8; i++) Cut(b, i % 2 == 0 ? "cream" : "berry", "cut", P(.115f + Mathf.Cos(i * 2.4f) * .023f, .041f, .096f + Mathf.Sin(i * 2.4f) * .023f), P(.007f, .003f, .006f), i * 37, 3);
                 return true;
             case 40: // Forest Stew 0.149, 0.105
-                Vessel140(b, .149f, .105f, "mushroomSoup", "stoneBowl134", 30);
-                for (int i = 0; i < 5; i++) Ribbon140(b, "creamSoup134", P(Mathf.Cos(i) * .038f, .094f, Mathf.Sin(i) * .034f), .088f, .008f, i * 37, .029f, .002f);
-                Slice140(b, P(-.061f, .103f, -.027f), .89f, -18f, true);
-                Slice140(b, P(.051f, .101f, .032f), .81f, 83f, false);
-                for (int i = 0; i < 5; i++) Berry140(b, "berry", P(.012f + i * .013f, .097f, -.077f + i % 2 * .007f), .012f);
+                Vessel(b, .149f, .105f, "mushroomSoup", "stoneBowl134", 30);
+                for (int i = 0; i < 5; i++) Ribbon(b, "creamSoup134", P(Mathf.Cos(i) * .038f, .094f, Mathf.Sin(i) * .034f), .088f, .008f, i * 37, .029f, .002f);
+                MushroomSlice(b, P(-.061f, .103f, -.027f), .89f, -18f, true);
+                MushroomSlice(b, P(.051f, .101f, .032f), .81f, 83f, false);
+                for (int i = 0; i < 5; i++) Berry(b, "berry", P(.012f + i * .013f, .097f, -.077f + i % 2 * .007f), .012f);
                 return true;
             case 41: // Hunter's Plate 0.185, 0.117
-                Cut140(b, "roast", "roast", P(-.054f, .055f, -.031f), P(.150f, .094f, .157f), -31, 3);
-                for (int i = 0; i < 3; i++) Cut140(b, "roast", "cut", P(.068f + i * .013f, .019f, .001f + i * .043f), P(.117f, .030f, .070f), -18, 2);
-                Fern140(b, P(-.097f, .017f, .086f), 54f, 1.04f);
-                Fern140(b, P(-.057f, .015f, .096f), 31f, .81f);
-                for (int i = 0; i < 5; i++) Berry140(b, "berry", P(.011f + i * .022f, .016f, -.104f + i % 2 * .007f), .018f);
+                Cut(b, "roast", "roast", P(-.054f, .055f, -.031f), P(.150f, .094f, .157f), -31, 3);
+                for (int i = 0; i < 3; i++) Cut(b, "roast", "cut", P(.068f + i * .013f, .019f, .001f + i * .043f), P(.117f, .030f, .070f), -18, 2);
+                Fern(b, P(-.097f, .017f, .086f), 54f, 1.04f);
+                Fern(b, P(-.057f, .015f, .096f), 31f, .81f);
+                for (int i = 0; i < 5; i++) Berry(b, "berry", P(.011f + i * .022f, .016f, -.104f + i % 2 * .007f), .018f);
                 return true;
             case 42: // Ember Roast 0.185, 0.114
-                EmberRoast142(b);
+                EmberRoast(b);
                 return true;
             case 43: // Deeproot Stew 0.159, 0.115
-                Vessel140(b, .159f, .115f, "stewRed", "clay", 28);
-                Cut140(b, "roast", "cut", P(-.05f, .123f, -.024f), P(.103f, .056f, .077f), -14, 0);
-                Cut140(b, "roast", "cut", P(.044f, .119f, .037f), P(.084f, .049f, .095f), 39, 3);
-                Cut140(b, "cream", "cream", P(.066f, .116f, -.066f), P(.057f, .030f, .069f), 17, 2);
-                Cut140(b, "cream", "cream", P(-.068f, .119f, .071f), P(.049f, .032f, .057f), -37, 2);
-                for (int i = 0; i < 3; i++) Berry140(b, "lingonSkin134", P(-.007f + i * .019f, .110f, -.079f), .013f);
+                Vessel(b, .159f, .115f, "stewRed", "clay", 28);
+                Cut(b, "roast", "cut", P(-.05f, .123f, -.024f), P(.103f, .056f, .077f), -14, 0);
+                Cut(b, "roast", "cut", P(.044f, .119f, .037f), P(.084f, .049f, .095f), 39, 3);
+                Cut(b, "cream", "cream", P(.066f, .116f, -.066f), P(.057f, .030f, .069f), 17, 2);
+                Cut(b, "cream", "cream", P(-.068f, .119f, .071f), P(.049f, .032f, .057f), -37, 2);
+                for (int i = 0; i < 3; i++) Berry(b, "lingonSkin134", P(-.007f + i * .019f, .110f, -.079f), .013f);
                 return true;
             case 44: // Silver Cream Soup 0.145, 0.086
-                Vessel140(b, .145f, .086f, "creamSoup134", "stoneBowl134", 30);
-                for (int i = 0; i < 4; i++) Cut140(b, "cream", "mushroomCut134", P((i % 2 - .5f) * .091f, .084f, (i / 2 - .5f) * .08f), P(.05f, .019f, .074f), i * 51, 2);
-                Slice140(b, P(.024f, .098f, -.01f), .80f, 51f, true);
-                Leaf140(b, P(-.052f, .098f, -.052f), .057f, 34);
-                Leaf140(b, P(.059f, .096f, .052f), .049f, -31);
+                Vessel(b, .145f, .086f, "creamSoup134", "stoneBowl134", 30);
+                for (int i = 0; i < 4; i++) Cut(b, "cream", "mushroomCut134", P((i % 2 - .5f) * .091f, .084f, (i / 2 - .5f) * .08f), P(.05f, .019f, .074f), i * 51, 2);
+                MushroomSlice(b, P(.024f, .098f, -.01f), .80f, 51f, true);
+                Leaf(b, P(-.052f, .098f, -.052f), .057f, 34);
+                Leaf(b, P(.059f, .096f, .052f), .049f, -31);
                 return true;
         }
         // Ids that no case above handles are passed on to the next builder in the chain.

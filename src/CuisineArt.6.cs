@@ -8,7 +8,7 @@ namespace HearthTable;
 
 internal static partial class CuisineArt
 {
-    private static Material PhotoSurface195(string key, Dictionary<string, Material> palette)
+    private static Material PhotoSurface(string key, Dictionary<string, Material> palette)
     {
         if (FoodSurfaces.TryGetValue(key, out Material cached)) return cached;
         Material m = new Material(FoodSurface("crepe141", palette)) { name = "HT_" + key };
@@ -61,7 +61,7 @@ internal static partial class CuisineArt
         FoodSurfaces[key] = m; return m;
     }
 
-    private static void Round195(Builder b, string mat, Vector3 center, Vector3 radius, float seed)
+    private static void Round(Builder b, string mat, Vector3 center, Vector3 radius, float seed)
     {
         float max = Mathf.Max(radius.x, radius.y, radius.z);
         int segments = max < 0.006f ? 8 : max < 0.022f ? 14 : max < 0.034f ? 20 : 28;
@@ -83,7 +83,7 @@ internal static partial class CuisineArt
                 normal(i, j), normal(i, j + 1), normal(i + 1, j + 1), normal(i + 1, j));
     }
 
-    private static void Gratin195(Builder b)
+    private static void Gratin(Builder b)
     {
         float[] rr = { 0f, 0.72f, 0.88f, 1f, 1.025f, 1f, 0.93f, 0.86f, 0f };
         float[] yy = { 0.002f, 0.002f, 0.015f, 0.060f, 0.065f, 0.072f, 0.068f, 0.029f, 0.026f };
@@ -93,25 +93,25 @@ internal static partial class CuisineArt
             float a = i * Mathf.PI * 2f / 48f, c = (i + 1) * Mathf.PI * 2f / 48f;
             b.Quad("ceramic195", ring(a, k), ring(a, k + 1), ring(c, k + 1), ring(c, k));
         }
-        for (int side = -1; side <= 1; side += 2) CookedSheet141(b, "ceramic195", P(side * 0.167f, 0.047f, 0f), 0.049f, 0.040f, 0.012f, 1f);
-        CookedSheet141(b, "cream195", P(0f, 0.027f, 0f), 0.153f, 0.098f, 0.028f, 0.8f);
-        CookedSheet141(b, "bake195", P(0f, 0.055f, 0f), 0.156f, 0.101f, 0.007f, 1.7f);
+        for (int side = -1; side <= 1; side += 2) CookedSheet(b, "ceramic195", P(side * 0.167f, 0.047f, 0f), 0.049f, 0.040f, 0.012f, 1f);
+        CookedSheet(b, "cream195", P(0f, 0.027f, 0f), 0.153f, 0.098f, 0.028f, 0.8f);
+        CookedSheet(b, "bake195", P(0f, 0.055f, 0f), 0.156f, 0.101f, 0.007f, 1.7f);
         for (int i = 0; i < 23; i++)
         {
             float th = i * 2.399f, r = 0.25f + 0.65f * ((i % 7) / 6f);
             Vector3 c = P(Mathf.Cos(th) * 0.148f * r, 0.061f, Mathf.Sin(th) * 0.092f * r);
-            CookedSheet141(b, i % 4 == 0 ? "tartToast151" : "bake195", c, 0.010f + (i % 3) * 0.003f,
+            CookedSheet(b, i % 4 == 0 ? "tartToast151" : "bake195", c, 0.010f + (i % 3) * 0.003f,
                 0.007f + (i % 4) * 0.002f, 0.0025f, i * 0.9f);
         }
         for (int i = 0; i < 29; i++)
         {
             float th = i * 2.399f, r = 0.12f + 0.70f * ((i % 9) / 8f);
             Vector3 c = P(Mathf.Cos(th) * 0.140f * r, 0.066f, Mathf.Sin(th) * 0.090f * r);
-            Cut140(b, "scorch", "scorch", c, P(0.003f, 0.001f, 0.006f), i * 47, 3);
+            Cut(b, "scorch", "scorch", c, P(0.003f, 0.001f, 0.006f), i * 47, 3);
         }
     }
 
-    private static void SoftCrepe197(Builder b, Vector3 origin, int layer)
+    private static void SoftCrepe(Builder b, Vector3 origin, int layer)
     {
         float seed = layer * 1.91f;
         Func<float, float, Vector3> at = (r, a) =>
@@ -145,37 +145,37 @@ internal static partial class CuisineArt
         }
     }
 
-    private static void BerryCrepe195(Builder b)
+    private static void BerryCrepe(Builder b)
     {
         for (int layer = 0; layer < 5; layer++)
         {
             float y = 0.012f + layer * 0.040f;
             Vector3 center = P(Mathf.Sin(layer * 2.2f) * 0.005f, y, Mathf.Cos(layer * 1.8f) * 0.005f);
-            SoftCrepe197(b, center, layer);
+            SoftCrepe(b, center, layer);
             if (layer != 4)
             {
-                CookedSheet141(b, "cream195", center + P(0f, 0.005f, 0f), 0.104f, 0.095f, 0.021f, layer + 0.7f);
+                CookedSheet(b, "cream195", center + P(0f, 0.005f, 0f), 0.104f, 0.095f, 0.021f, layer + 0.7f);
                 for (int i = 0; i < 12; i++)
                 {
                     float a = i * Mathf.PI / 6f + layer * 0.33f;
-                    Round195(b, "berry195", center + P(Mathf.Cos(a) * 0.098f, 0.016f, Mathf.Sin(a) * 0.089f),
+                    Round(b, "berry195", center + P(Mathf.Cos(a) * 0.098f, 0.016f, Mathf.Sin(a) * 0.089f),
                         P(0.013f, 0.010f, 0.014f), i + layer * 5);
                 }
                 for (int i = 0; i < 8; i++)
                 {
                     float a = i * Mathf.PI / 4f + 0.18f;
-                    Round195(b, "cream195", center + P(Mathf.Cos(a) * 0.096f, 0.018f, Mathf.Sin(a) * 0.083f),
+                    Round(b, "cream195", center + P(Mathf.Cos(a) * 0.096f, 0.018f, Mathf.Sin(a) * 0.083f),
                         P(0.028f, 0.009f, 0.020f), i + layer);
                 }
             }
         }
-        Round195(b, "cream195", P(-0.021f, 0.184f, -0.006f), P(0.031f, 0.015f, 0.025f), 2f);
-        for (int i = 0; i < 4; i++) Round195(b, "berry195",
+        Round(b, "cream195", P(-0.021f, 0.184f, -0.006f), P(0.031f, 0.015f, 0.025f), 2f);
+        for (int i = 0; i < 4; i++) Round(b, "berry195",
             P(-0.029f + (i % 2) * 0.019f, 0.198f + (i / 3) * 0.015f, -0.014f + (i / 2) * 0.019f),
             P(0.013f, 0.013f, 0.013f), i);
     }
 
-    private static void SeekerBalls195(Builder b)
+    private static void SeekerBalls(Builder b)
     {
         Vector3[] positions =
         {
@@ -187,18 +187,18 @@ internal static partial class CuisineArt
         {
             Vector3 center = positions[ball];
             float r = 0.041f + ball % 3 * 0.002f;
-            Round195(b, "ball195", center, P(r, r * 0.94f, r), ball * 2.4f);
+            Round(b, "ball195", center, P(r, r * 0.94f, r), ball * 2.4f);
             for (int i = 0; i < 7; i++)
             {
                 float th = i * 2.399f + ball, ph = 0.16f + (i % 5) * 0.23f;
                 Vector3 u = P(Mathf.Cos(th) * Mathf.Cos(ph), Mathf.Sin(ph), Mathf.Sin(th) * Mathf.Cos(ph));
                 Vector3 pos = center + Vector3.Scale(u, P(r, r * 0.94f, r)) * 0.99f;
-                Round195(b, i % 4 == 0 ? "mushroomCut134" : "ball195", pos, P(0.0025f, 0.0015f, 0.0035f), i);
+                Round(b, i % 4 == 0 ? "mushroomCut134" : "ball195", pos, P(0.0025f, 0.0015f, 0.0035f), i);
             }
         }
     }
 
-    private static void Souffle195(Builder b)
+    private static void Souffle(Builder b)
     {
         float[] radii = { 0.077f, 0.080f, 0.094f, 0.100f };
         float[] heights = { 0.003f, 0.011f, 0.092f, 0.105f };
@@ -216,7 +216,7 @@ internal static partial class CuisineArt
             new[] { 0.096f, 0.100f, 0.112f, 0.119f, 0.115f }, 48);
         b.Lathe("souffle195", Vector3.zero, new[] { 0f, 0.093f, 0.104f, 0.111f, 0.110f, 0.100f, 0.076f, 0f },
             new[] { 0.101f, 0.101f, 0.120f, 0.159f, 0.180f, 0.187f, 0.187f, 0.187f }, 40);
-        CookedSheet141(b, "souffleTop195", P(0f, 0.188f, 0f), 0.105f, 0.102f, 0.006f, 2.7f);
+        CookedSheet(b, "souffleTop195", P(0f, 0.188f, 0f), 0.105f, 0.102f, 0.006f, 2.7f);
         for (int i = 0; i < 4; i++)
         {
             float th = i * 1.51f + 0.3f;
@@ -231,7 +231,7 @@ internal static partial class CuisineArt
         }
     }
 
-    private static Material RawSurface198(string key, Dictionary<string, Material> palette)
+    private static Material RawSurface(string key, Dictionary<string, Material> palette)
     {
         if (FoodSurfaces.TryGetValue(key, out Material cached)) return cached;
         Material m = new Material(FoodSurface("crepe141", palette)) { name = "HT_" + key };
@@ -262,7 +262,7 @@ internal static partial class CuisineArt
         return m;
     }
 
-    private static void RawDish198(Builder b, float rx, float rz, float height)
+    private static void RawPlate(Builder b, float rx, float rz, float height)
     {
         float[] rr = { 0f, 0.75f, 0.89f, 1f, 1.02f, 0.96f, 0.88f, 0f };
         float[] yy = { 0f, 0f, 0.012f, 0f, 0f, 0f, 0.02f, 0.02f }; yy[3] = height; yy[4] = height + 0.007f; yy[5] = height + 0.012f;
@@ -276,7 +276,7 @@ internal static partial class CuisineArt
         }
     }
 
-    private static void RawSwirl198(Builder b, Vector3 p, float radius, float seed)
+    private static void RawSwirl(Builder b, Vector3 p, float radius, float seed)
     {
         for (int band = 0; band < 3; band++) for (int i = 0; i < 20; i++)
         {
@@ -289,11 +289,11 @@ internal static partial class CuisineArt
         for (int i = 0; i < 9; i++)
         {
             float a = i * 2.399f;
-            Round195(b, "rawPore198", p + P(Mathf.Cos(a) * radius * 0.8f, 0.0006f, Mathf.Sin(a) * radius * 0.8f), P(0.0015f, 0.0004f, 0.0015f), i);
+            Round(b, "rawPore198", p + P(Mathf.Cos(a) * radius * 0.8f, 0.0006f, Mathf.Sin(a) * radius * 0.8f), P(0.0015f, 0.0004f, 0.0015f), i);
         }
     }
 
-    private static void RawCracker198(Builder b, Vector3 p, int seed)
+    private static void RawCracker(Builder b, Vector3 p, int seed)
     {
         Vector3[] outline = {
             P(-0.039f, 0f, -0.047f), P(0.036f, 0f, -0.045f), P(0.049f, 0f, -0.035f), P(0.048f, 0f, 0.036f),

@@ -17,7 +17,7 @@ namespace HearthTable
                 b.Lathe("rawDough198", Vector3.zero,
                     new[] { 0f, 0.1f, 0.13f, 0.132f, 0.12f, 0.108f, 0f },
                     new[] { 0.005f, 0.005f, 0.018f, 0.057f, 0.061f, 0.03f, 0.029f }, 48);
-                CookedSheet141(b, "rawMeat198", P(0f, 0.032f, 0f), 0.116f, 0.116f, 0.008f, 2f);
+                CookedSheet(b, "rawMeat198", P(0f, 0.032f, 0f), 0.116f, 0.116f, 0.008f, 2f);
                 for (int i = 0; i < 40; i++)
                 {
                     // 2.399 radians is close to the golden angle, so successive pieces spiral
@@ -29,7 +29,7 @@ namespace HearthTable
                     var center = P(Mathf.Cos(angle) * radius, 0.043f, Mathf.Sin(angle) * radius);
                     // Every fifth piece uses the slice material on its top face, giving a
                     // scattered mix against the meat.
-                    Cut140(b, i % 5 == 0 ? "rawSlice198" : "rawMeat198", "rawMeat198", center,
+                    Cut(b, i % 5 == 0 ? "rawSlice198" : "rawMeat198", "rawMeat198", center,
                         P(0.013f, 0.007f, 0.009f), i * 51, 4);
                 }
                 // Two passes: the second turns its strips a quarter turn about y, across the
@@ -65,7 +65,7 @@ namespace HearthTable
                     // 30 evenly spaced points around the rim, PI / 15 apart, at radius 0.125.
                     float a = h * Mathf.PI / 15f;
                     var p = P(Mathf.Cos(a) * 0.125f, 0.059f, Mathf.Sin(a) * 0.125f);
-                    Round195(b, "rawDough198", p, P(0.009f, 0.004f, 0.008f), h);
+                    Round(b, "rawDough198", p, P(0.009f, 0.004f, 0.008f), h);
                     // Short radial rod from 0.005 inside to 0.004 outside each rim bead, lifted
                     // 0.0035 so it sits on top of the bead.
                     b.Rod("rawPore198", p + P(Mathf.Cos(a) * -0.005f, 0.0035f, Mathf.Sin(a) * -0.005f),
@@ -74,7 +74,7 @@ namespace HearthTable
             }
             else if (number == 33)
             {
-                RawDish198(b, 0.103f, 0.103f, 0.104f);
+                RawPlate(b, 0.103f, 0.103f, 0.104f);
                 for (int i = 0; i < 24; i++)
                 {
                     // 24 rods spaced PI / 12 apart lean outward from radius 0.087 at the base to
@@ -83,25 +83,25 @@ namespace HearthTable
                     b.Rod("ceramic195", P(Mathf.Cos(a) * 0.087f, 0.02f, Mathf.Sin(a) * 0.087f),
                         P(Mathf.Cos(a) * 0.1f, 0.097f, Mathf.Sin(a) * 0.1f), 0.0018f, 5);
                 }
-                CookedSheet141(b, "rawBatter198", P(0f, 0.077f, 0f), 0.09f, 0.09f, 0.005f, 0f);
-                RawSwirl198(b, P(0f, 0.083f, 0f), 0.072f, 1f);
+                CookedSheet(b, "rawBatter198", P(0f, 0.077f, 0f), 0.09f, 0.09f, 0.005f, 0f);
+                RawSwirl(b, P(0f, 0.083f, 0f), 0.072f, 1f);
                 for (int i = 0; i < 15; i++)
                 {
                     float angle = i * 2.399f;
                     // i % 4 gives four rings, from 0.024 out to 0.063.
                     float radius = 0.024f + (i % 4) * 0.013f;
                     var center = P(Mathf.Cos(angle) * radius, 0.083f, Mathf.Sin(angle) * radius);
-                    Cut140(b, "rawSlice198", "rawSlice198", center, P(0.003f, 0.001f, 0.004f), i * 51, 3);
+                    Cut(b, "rawSlice198", "rawSlice198", center, P(0.003f, 0.001f, 0.004f), i * 51, 3);
                 }
             }
             else if (number == 37)
             {
-                CookedSheet141(b, "rawDough198", P(0f, 0.008f, 0f), 0.14f, 0.13f, 0.005f, 1f);
-                CookedSheet141(b, "rawMeat198", P(0f, 0.018f, 0f), 0.091f, 0.084f, 0.004f, 1f);
+                CookedSheet(b, "rawDough198", P(0f, 0.008f, 0f), 0.14f, 0.13f, 0.005f, 1f);
+                CookedSheet(b, "rawMeat198", P(0f, 0.018f, 0f), 0.091f, 0.084f, 0.004f, 1f);
                 for (int i = 0; i < 22; i++)
                 {
                     float angle = i * 2.399f;
-                    Cut140(b, "rawMeat198", "rawMeat198", P(Mathf.Cos(angle) * (0.019f + i % 4 * 0.022f),
+                    Cut(b, "rawMeat198", "rawMeat198", P(Mathf.Cos(angle) * (0.019f + i % 4 * 0.022f),
                         0.023f, Mathf.Sin(angle) * (0.019f + i % 4 * 0.022f)), P(0.057f, 0.014f, 0.034f), i * 39, 3);
                 }
                 // k selects one of four rings, outer edge (k = 0) to inner lip (k = 3), each with
@@ -118,9 +118,9 @@ namespace HearthTable
                         float next = (segment + 1) * Mathf.PI / 25f;
                         b.Quad("rawDough198", rim(angle, k), rim(angle, k + 1), rim(next, k + 1), rim(next, k));
                     }
-                Fern140(b, P(0.015f, 0.039f, -0.008f), 24f, 0.42f);
-                Fern140(b, P(-0.044f, 0.037f, 0.029f), -57f, 0.3f);
-                Fern140(b, P(0.052f, 0.036f, -0.029f), 97f, 0.3f);
+                Fern(b, P(0.015f, 0.039f, -0.008f), 24f, 0.42f);
+                Fern(b, P(-0.044f, 0.037f, 0.029f), -57f, 0.3f);
+                Fern(b, P(0.052f, 0.036f, -0.029f), 97f, 0.3f);
             }
             else if (number == 45)
             {
@@ -131,7 +131,7 @@ namespace HearthTable
                 {
                     float angle = i * 2.399f;
                     float radius = 0.025f + (i % 4) * 0.021f;
-                    Round195(b, "berry195", P(Mathf.Cos(angle) * radius, 0.047f, Mathf.Sin(angle) * radius),
+                    Round(b, "berry195", P(Mathf.Cos(angle) * radius, 0.047f, Mathf.Sin(angle) * radius),
                         P(0.009f, 0.007f, 0.009f), i);
                 }
                 for (int i = 0; i < 52; i++)
@@ -139,22 +139,22 @@ namespace HearthTable
                     float angle = i * 2.399f;
                     float radius = 0.011f + (i % 11) * 0.0094f;
                     var center = P(Mathf.Cos(angle) * radius, 0.052f, Mathf.Sin(angle) * radius);
-                    Cut140(b, i % 3 == 0 ? "rawSlice198" : "rawOat198", "rawOat198", center,
+                    Cut(b, i % 3 == 0 ? "rawSlice198" : "rawOat198", "rawOat198", center,
                         P(0.013f, 0.002f, 0.0055f), i * 43, 4);
                 }
                 for (int i = 0; i < 18; i++)
                 {
                     float angle = i * 2.399f;
-                    Cut140(b, "rawOat198", "rawSlice198", P(Mathf.Cos(angle) * 0.118f,
+                    Cut(b, "rawOat198", "rawSlice198", P(Mathf.Cos(angle) * 0.118f,
                         0.025f + (i % 4) * 0.005f, Mathf.Sin(angle) * 0.118f), P(0.003f, 0.0015f, 0.003f), i * 37, 3);
                 }
             }
             else if (number == 46)
             {
-                RawDish198(b, 0.17f, 0.115f, 0.06f);
+                RawPlate(b, 0.17f, 0.115f, 0.06f);
                 for (int side = -1; side <= 1; side += 2)
-                    CookedSheet141(b, "ceramic195", P(side * 0.167f, 0.047f, 0f), 0.049f, 0.04f, 0.012f, 1f);
-                CookedSheet141(b, "rawBatter198", P(0f, 0.028f, 0f), 0.148f, 0.094f, 0.01f, 1f);
+                    CookedSheet(b, "ceramic195", P(side * 0.167f, 0.047f, 0f), 0.049f, 0.04f, 0.012f, 1f);
+                CookedSheet(b, "rawBatter198", P(0f, 0.028f, 0f), 0.148f, 0.094f, 0.01f, 1f);
                 // Three rows by five columns of layered squares; front + side is passed as the
                 // last argument, so it varies from -3 to 3 across the grid.
                 for (int side = -1; side <= 1; side++)
@@ -163,11 +163,11 @@ namespace HearthTable
                         // Height climbs 0.002 per column so neighbouring squares overlap in steps
                         // instead of sitting at one level.
                         var p = P(front * 0.049f, 0.04f + (front + 2) * 0.002f, side * 0.049f);
-                        CookedSheet141(b, "rawOat198", p, 0.035f, 0.03f, 0.003f, front + side);
-                        CookedSheet141(b, "rawSlice198", p + P(0f, 0.0028f, 0f), 0.032f, 0.027f, 0.0015f, front + side);
+                        CookedSheet(b, "rawOat198", p, 0.035f, 0.03f, 0.003f, front + side);
+                        CookedSheet(b, "rawSlice198", p + P(0f, 0.0028f, 0f), 0.032f, 0.027f, 0.0015f, front + side);
                     }
                 for (int i = 0; i < 9; i++)
-                    Slice140(b, P((i % 3 - 1) * 0.07f, 0.053f, (i / 3 - 1) * 0.06f), 0.35f, i * 43, false);
+                    MushroomSlice(b, P((i % 3 - 1) * 0.07f, 0.053f, (i / 3 - 1) * 0.06f), 0.35f, i * 43, false);
             }
             else if (number == 53)
             {
@@ -176,13 +176,13 @@ namespace HearthTable
                     // Three crackers stepped in x, z and height so each one partly rests on the
                     // one before.
                     var center = P((i - 1) * 0.065f, 0.015f + i * 0.013f, (i - 1) * 0.029f);
-                    RawCracker198(b, center, i);
+                    RawCracker(b, center, i);
                     for (int p = 0; p < 9; p++)
-                        Round195(b, "rawPore198", center + P((p % 3 - 1) * 0.024f, 0.0042f, (p / 3 - 1) * 0.023f), P(0.0018f, 0.0005f, 0.0018f), p);
+                        Round(b, "rawPore198", center + P((p % 3 - 1) * 0.024f, 0.0042f, (p / 3 - 1) * 0.023f), P(0.0018f, 0.0005f, 0.0018f), p);
                     for (int g = 0; g < 15; g++)
                     {
                         float angle = g * 2.399f;
-                        Cut140(b, "rawOat198", "rawSlice198", center + P(Mathf.Cos(angle) * 0.034f, 0.0045f, Mathf.Sin(angle) * 0.033f),
+                        Cut(b, "rawOat198", "rawSlice198", center + P(Mathf.Cos(angle) * 0.034f, 0.0045f, Mathf.Sin(angle) * 0.033f),
                             P(0.002f, 0.0007f, 0.003f), g * 67, 3);
                     }
                 }
@@ -198,13 +198,13 @@ namespace HearthTable
                     b.Rod("rawDough198", P(Mathf.Cos(a) * 0.071f, 0.012f, Mathf.Sin(a) * 0.071f),
                         P(Mathf.Cos(a) * 0.097f, 0.073f, Mathf.Sin(a) * 0.097f), 0.0024f, 6);
                 }
-                CookedSheet141(b, "rawBatter198", P(0f, 0.048f, 0f), 0.08f, 0.08f, 0.004f, 1f);
-                RawSwirl198(b, P(0f, 0.053f, 0f), 0.063f, 3f);
+                CookedSheet(b, "rawBatter198", P(0f, 0.048f, 0f), 0.08f, 0.08f, 0.004f, 1f);
+                RawSwirl(b, P(0f, 0.053f, 0f), 0.063f, 3f);
                 for (int i = 0; i < 10; i++)
                 {
                     float angle = i * 2.399f;
                     float radius = 0.02f + (i % 3) * 0.018f;
-                    Cut140(b, "rawSlice198", "rawSlice198", P(Mathf.Cos(angle) * radius, 0.053f, Mathf.Sin(angle) * radius),
+                    Cut(b, "rawSlice198", "rawSlice198", P(Mathf.Cos(angle) * radius, 0.053f, Mathf.Sin(angle) * radius),
                         P(0.004f, 0.001f, 0.003f), i * 43, 3);
                 }
             }
@@ -422,25 +422,25 @@ namespace HearthTable
             }
         }
 
-        private static void OatCake152(Builder b)
+        private static void OatCake(Builder b)
         {
             b.Lathe("crust", Vector3.zero,
                 new[] { 0f, 0.104f, 0.116f, 0.117f, 0.108f, 0f },
                 new[] { 0.004f, 0.004f, 0.018f, 0.067f, 0.079f, 0.082f }, 40);
-            Grain140(b, P(0f, 0.083f, 0f), 70, 0.095f, 1.7f);
+            Grains(b, P(0f, 0.083f, 0f), 70, 0.095f, 1.7f);
             for (int i = 0; i < 12; i++)
             {
                 // i % 4 gives four rings from 0.025 to 0.087.
                 float angle = i * 2.4f; float radius = 0.025f + .062f * (i % 4) / 3f;
-                Berry140(b, "lingonSkin134", P(Mathf.Cos(angle) * radius, .082f, Mathf.Sin(angle) * radius), .013f);
+                Berry(b, "lingonSkin134", P(Mathf.Cos(angle) * radius, .082f, Mathf.Sin(angle) * radius), .013f);
             }
             for (int i = 0; i < 6; i++)
-                Ribbon140(b, "split", P(Mathf.Cos(i) * .07f, .084f, Mathf.Sin(i) * .07f), .028f, .0018f, i * 57, .003f, .001f);
+                Ribbon(b, "split", P(Mathf.Cos(i) * .07f, .084f, Mathf.Sin(i) * .07f), .028f, .0018f, i * 57, .003f, .001f);
         }
 
-        private static void Sorbet152(Builder b)
+        private static void Sorbet(Builder b)
         {
-            Vessel140(b, .142f, .063f, "ice152", "clay", 32);
+            Vessel(b, .142f, .063f, "ice152", "clay", 32);
             for (int lump = 0; lump < 3; lump++)
             {
                 // Three scoops 120 degrees apart, the third lifted 0.008.
@@ -476,14 +476,14 @@ namespace HearthTable
                 for (int i = 0; i < 15; i++)
                 {
                     float around = i * Mathf.PI * 2f / 15f;
-                    Cut140(b, "ice152", "iceRidge152", center + P(Mathf.Cos(around) * .056f, -.021f, Mathf.Sin(around) * .056f),
+                    Cut(b, "ice152", "iceRidge152", center + P(Mathf.Cos(around) * .056f, -.021f, Mathf.Sin(around) * .056f),
                         P(.024f, .016f, .022f), i * 24, 3);
                 }
             }
-            Berry140(b, "blue", P(.102f, .067f, .036f), .017f);
+            Berry(b, "blue", P(.102f, .067f, .036f), .017f);
         }
 
-        private static void ColdSalad152(Builder b)
+        private static void ColdSalad(Builder b)
         {
             Bowl(b, Vector3.zero, .158f, .072f, "stoneBowl134", 32);
             for (int i = 0; i < 78; i++)
@@ -494,13 +494,13 @@ namespace HearthTable
                 // Pieces nearer the centre sit higher: at radius 0 the height is 0.134, and at the
                 // outer radius 0.092 it is about 0.092.
                 float sideY = .079f + .055f * (1f - radius / .12f);
-                Ribbon140(b, i % 3 == 0 ? "onionWhite152" : "onionGreen152", P(Mathf.Cos(angle) * radius, sideY, Mathf.Sin(angle) * radius),
+                Ribbon(b, i % 3 == 0 ? "onionWhite152" : "onionGreen152", P(Mathf.Cos(angle) * radius, sideY, Mathf.Sin(angle) * radius),
                     .085f + i % 4 * .012f, .012f + i % 3 * .003f, i * 47, .016f + i % 3 * .006f, .007f);
             }
             for (int i = 0; i < 19; i++)
             {
                 float angle = i * 2.4f + .8f; float radius = .03f + (i % 4) * .025f;
-                Ribbon140(b, i % 3 == 0 ? "cap_saute" : "mushroomCut134", P(Mathf.Cos(angle) * radius, .105f + i % 3 * .007f, Mathf.Sin(angle) * radius),
+                Ribbon(b, i % 3 == 0 ? "cap_saute" : "mushroomCut134", P(Mathf.Cos(angle) * radius, .105f + i % 3 * .007f, Mathf.Sin(angle) * radius),
                     .069f, .011f, i * 79, .008f, .004f);
             }
             for (int i = 0; i < 6; i++)
@@ -509,7 +509,7 @@ namespace HearthTable
                     float angle = i * 1.7f;
                     // k / 2 is integer division, so each cluster stacks two berries at the lower
                     // height and two 0.006 higher.
-                    Berry140(b, "gold", P(Mathf.Cos(angle) * .1f + k % 2 * .008f, .081f + k / 2 * .006f, Mathf.Sin(angle) * .092f + k % 2 * .007f), .012f);
+                    Berry(b, "gold", P(Mathf.Cos(angle) * .1f + k % 2 * .008f, .081f + k / 2 * .006f, Mathf.Sin(angle) * .092f + k % 2 * .007f), .012f);
                 }
         }
     }

@@ -10,20 +10,18 @@ namespace HearthTable
     /// <summary>Handmade art for bespoke food/tableware.</summary>
     internal static partial class CuisineArt
     {
-        private static void RichHotpot152(Builder b)
+        private static void RichHotpot(Builder b)
         {
-            Vessel140(b, .177f, .079f, "stewGold", "stoneBowl134", 36);
+            Vessel(b, .177f, .079f, "stewGold", "stoneBowl134", 36);
             for (int i = 0;i < 10;++i) {
                 float a = 1.35f + i * .19f;
-                Cut140(b, "cream", "cream", P(Mathf.Cos(a) * .108f, .088f, Mathf.Sin(a) * .108f), P(.075f, .025f, .089f), -a * Mathf.Rad2Deg, 2);
+                Cut(b, "cream", "cream", P(Mathf.Cos(a) * .108f, .088f, Mathf.Sin(a) * .108f), P(.075f, .025f, .089f), -a * Mathf.Rad2Deg, 2);
             }
-            for (int i = 0;i < 12;++i) Ribbon140(b, "carrotSkin134", P(.056f + (i % 3) * .012f, .09f + (i / 3) * .004f, -.081f + (i / 3) * .02f), .105f, .014f, -22 + i * 3, .007f, .003f);
-            for (int i = 0;i < 8;++i) Slice140(b, P(-.1f + (i % 2) * .022f, .093f + i * .004f, -.084f + i * .023f), .62f, i * 39, false);
+            for (int i = 0;i < 12;++i) Ribbon(b, "carrotSkin134", P(.056f + (i % 3) * .012f, .09f + (i / 3) * .004f, -.081f + (i / 3) * .02f), .105f, .014f, -22 + i * 3, .007f, .003f);
+            for (int i = 0;i < 8;++i) MushroomSlice(b, P(-.1f + (i % 2) * .022f, .093f + i * .004f, -.084f + i * .023f), .62f, i * 39, false);
             WholeMushroom(b, P(.083f, .068f, .061f), .86f, "cap_roast");
-            for (int i = 0;i < 14;++i) { float a = i * 2.4f, e = .018f + (i % 4) * .018f; Ribbon140(b, "cut", P(Mathf.Cos(a) * e, .099f + (i % 3) * .011f, Mathf.Sin(a) * e), .119f, .03f, i * 47, .021f, .015f); Ribbon140(b, "fiber", P(Mathf.Cos(a) * e, .116f + (i % 3) * .011f, Mathf.Sin(a) * e), .054f, .0017f, i * 47, .01f, .003f); }
+            for (int i = 0;i < 14;++i) { float a = i * 2.4f, e = .018f + (i % 4) * .018f; Ribbon(b, "cut", P(Mathf.Cos(a) * e, .099f + (i % 3) * .011f, Mathf.Sin(a) * e), .119f, .03f, i * 47, .021f, .015f); Ribbon(b, "fiber", P(Mathf.Cos(a) * e, .116f + (i % 3) * .011f, Mathf.Sin(a) * e), .054f, .0017f, i * 47, .01f, .003f); }
         }
-        private static void HoneyCarrots152(Builder b) { HoneyCarrots153(b); }
-        private static void HoneyMushrooms152(Builder b) { HoneyMushrooms153(b); }
 
         private static bool Flesh(string key) { return key == "meat" || key == "roast" || key == "cut" || key == "darkcut" || key == "rollMeat"; }
         private static bool Baked(string key) { return key == "crust" || key == "doughSoft"; }
@@ -50,9 +48,9 @@ namespace HearthTable
 
         private static Material FoodSurface(string key, Dictionary<string,Material> palette)
         {
-            if (key.EndsWith("198")) return RawSurface198(key, palette);
-            if (key.EndsWith("195")) return PhotoSurface195(key, palette);
-            if (key.EndsWith("154")) return ClearHoney154(key, palette);
+            if (key.EndsWith("198")) return RawSurface(key, palette);
+            if (key.EndsWith("195")) return PhotoSurface(key, palette);
+            if (key.EndsWith("154")) return ClearHoney(key, palette);
             string baseKey = key.StartsWith("cap_") ? key.Substring(4) : key == "glazeHoney" ? "gold" : key;
             if (!palette.TryGetValue(baseKey, out Material source)) source = palette["cream"];
             string cacheKey = key + "_" + source.name;
@@ -298,7 +296,7 @@ namespace HearthTable
             }
         }
 
-        private static void CustardTart151(Builder b)
+        private static void CustardTart(Builder b)
         {
             // uneven rolled pastry, not a lathe disc
             float[] radius = { 0, .076f, .089f, .108f, .129f, .137f, .131f, .118f, .109f },
@@ -341,14 +339,14 @@ namespace HearthTable
             }
         }
 
-        private static void EmberRoast142(Builder b)
+        private static void EmberRoast(Builder b)
         {
             // varied mushroom profiles
-            for (int i = 0;i < 5;++i) { Vector3 base_=P((i-2)*.040f,.018f+(i%2)*.009f,(i%2-.5f)*.050f); DetailedMushroom(b,base_,Quaternion.Euler(0,i*24-44,0),1.08f,i%2==0); Ribbon140(b,"mushroomCream",base_+P(0,.009f,0),.054f,.024f,i*24-44,.012f,.009f); }
+            for (int i = 0;i < 5;++i) { Vector3 base_=P((i-2)*.040f,.018f+(i%2)*.009f,(i%2-.5f)*.050f); DetailedMushroom(b,base_,Quaternion.Euler(0,i*24-44,0),1.08f,i%2==0); Ribbon(b,"mushroomCream",base_+P(0,.009f,0),.054f,.024f,i*24-44,.012f,.009f); }
             WholeMushroom(b,P(-.040f,.022f,.015f),1.05f,"cap_purple",Quaternion.Euler(68,-27,19)); WholeMushroom(b,P(.022f,.029f,-.012f),1.06f,"cap_roast",Quaternion.Euler(-51,39,-26));
             DetailedMushroom(b,P(.059f,.053f,.028f),Quaternion.Euler(8,51,-4),.88f,true); DetailedMushroom(b,P(-.018f,.050f,.063f),Quaternion.Euler(9,-58,6),.86f,false);
-            for (int i=0;i<4;++i) Ribbon140(b,"berryReduction134",P((i-1.5f)*.038f,.063f,(i%2-.5f)*.028f),.049f,.004f,53,.013f,.005f);
-            for (int i=0;i<5;++i) Berry140(b,"berry",P(-.09f+i*.014f,.016f,.074f+(i%2)*.008f),.014f);
+            for (int i=0;i<4;++i) Ribbon(b,"berryReduction134",P((i-1.5f)*.038f,.063f,(i%2-.5f)*.028f),.049f,.004f,53,.013f,.005f);
+            for (int i=0;i<5;++i) Berry(b,"berry",P(-.09f+i*.014f,.016f,.074f+(i%2)*.008f),.014f);
         }
     }
 }

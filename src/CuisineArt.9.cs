@@ -24,28 +24,28 @@ internal static partial class CuisineArt
     /// mushroom cuts at the side. With plate = 0, 1, 2 the cuts sit at x = -0.053, 0 and 0.053 and
     /// turn -21, -8 and 5 degrees.
     /// </summary>
-    private static void MountainGrill142(Builder b)
+    private static void MountainGrill(Builder b)
     {
         for (int plate = 0; plate < 3; plate++)
         {
             Vector3 d = P((plate - 1) * .053f, .015f + plate * .010f, (plate - 1) * .040f);
-            Cut140(b, "roast", "roast", d, P(.181f, .024f, .097f), plate * 13 - 21, 3);
+            Cut(b, "roast", "roast", d, P(.181f, .024f, .097f), plate * 13 - 21, 3);
             for (int stroke = 0; stroke < 4; stroke++)
             {
                 // The strokes use the same yaw as their cut (plate * 13 - 21), so the scorch lines
                 // follow the cut's long axis and do not cross it at random.
                 Quaternion rot = Quaternion.Euler(0f, plate * 13 - 21, 0f);
                 Vector3 offset = P((stroke - 1.5f) * .030f, .014f, 0f);
-                Ribbon140(b, "scorch", d + rot * offset, .055f, .002f, 67 + plate * 13, .002f, .001f);
+                Ribbon(b, "scorch", d + rot * offset, .055f, .002f, 67 + plate * 13, .002f, .001f);
             }
 
-            Ribbon140(b, "berryReduction134", d + P(-.028f, .015f, .008f), .041f, .004f, plate * 13 + 61, .008f, .002f);
+            Ribbon(b, "berryReduction134", d + P(-.028f, .015f, .008f), .041f, .004f, plate * 13 + 61, .008f, .002f);
         }
 
-        for (int n = 0; n < 3; n++) Cut140(b, "cream", "mushroomCut134", P(.061f + n * .027f, .014f, -.068f + n * .028f), P(.048f, .024f, .067f), n * 21 - 17, 2);
+        for (int n = 0; n < 3; n++) Cut(b, "cream", "mushroomCut134", P(.061f + n * .027f, .014f, -.068f + n * .028f), P(.048f, .024f, .067f), n * 21 - 17, 2);
     }
 
-    private static void FernSaute142(Builder b)
+    private static void FernSaute(Builder b)
     {
         for (int i = 0; i < 13; i++)
         {
@@ -53,7 +53,7 @@ internal static partial class CuisineArt
             // without lining up. i % 3 cycles the radius through 0.021, 0.042 and 0.063 and the
             // height through three levels.
             float angle = i * 2.399f, radius = .021f + i % 3 * .021f;
-            Fern140(b, P(Mathf.Cos(angle) * radius, .018f + i % 3 * .010f, Mathf.Sin(angle) * radius + .029f), i * 51 - 63, .79f + i % 3 * .07f);
+            Fern(b, P(Mathf.Cos(angle) * radius, .018f + i % 3 * .010f, Mathf.Sin(angle) * radius + .029f), i * 51 - 63, .79f + i % 3 * .07f);
         }
 
         for (int i = 0; i < 7; i++)
@@ -65,8 +65,8 @@ internal static partial class CuisineArt
         }
         WholeMushroom(b, P(-.061f, .037f, -.034f), .83f, "cap_saute", Quaternion.Euler(62, -17, 24));
         WholeMushroom(b, P(.051f, .040f, .038f), .72f, "cap_roast", Quaternion.Euler(48, 37, -21));
-        for (int n = 0; n < 7; n++) Ribbon140(b, "onionGlaze134", P((n % 3 - 1) * .041f, .057f + n % 2 * .012f, (n / 3 - 1) * .035f), .065f, .006f, n * 47, .020f, .007f);
-        Fern140(b, P(-.015f, .062f, .020f), -54, .80f); Fern140(b, P(.038f, .061f, -.020f), 71, .72f);
+        for (int n = 0; n < 7; n++) Ribbon(b, "onionGlaze134", P((n % 3 - 1) * .041f, .057f + n % 2 * .012f, (n / 3 - 1) * .035f), .065f, .006f, n * 47, .020f, .007f);
+        Fern(b, P(-.015f, .062f, .020f), -54, .80f); Fern(b, P(.038f, .061f, -.020f), 71, .72f);
     }
 
     /// <summary>

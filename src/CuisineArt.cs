@@ -54,7 +54,7 @@ namespace HearthTable
                     else if (key == "metal") s -= v < 0.08f ? 0.15f : 0f;
                     // Unity's SetPixels reads rows bottom to top and left to right, but this index
                     // makes x the row. Anything driven by y (wood bands, stone waves) therefore
-                    // runs along the texture's horizontal axis. CoolingPalette170 uses the same
+                    // runs along the texture's horizontal axis. CoolingPalette uses the same
                     // layout, so the two sets match.
                     px[x * 256 + y] = new Color(avg.r * s, avg.g * s, avg.b * s, 1f);
                 }
@@ -66,7 +66,7 @@ namespace HearthTable
             }
             // This runs after the loop, so the slate materials copy the re-textured accessory
             // stone, not the cached one.
-            if (id == "Cool") CoolingPalette170(p);
+            if (id == "Cool") CoolingPalette(p);
             return p;
         }
 
@@ -169,7 +169,7 @@ namespace HearthTable
                 b.Lathe("rim", new Vector3(0f, .178f, 0f), new[] { .09f, .093f, .09f }, new[] { 0f, .001f, .002f }, 32);
             }
         }
-        private static void CoolingPalette170(Dictionary<string, Material> p)
+        private static void CoolingPalette(Dictionary<string, Material> p)
         {
             var ids = new[] { "slateA", "slateB", "slateC", "slateEdge", "slateVein" };
             var cols = new[] { "607D87", "728B91", "536D78", "3E535E", "99ACAD" };
@@ -199,7 +199,7 @@ namespace HearthTable
             }
         }
 
-        private static void SlateBlock170(Builder b, Vector3 center, float width, float depth, float height, int seed, string top)
+        private static void SlateBlock(Builder b, Vector3 center, float width, float depth, float height, int seed, string top)
         {
             var outline = new[] { new Vector2(-.43f,-.5f), new Vector2(.04f,-.5f), new Vector2(.43f,-.5f), new Vector2(.5f,-.42f),
                                   new Vector2(.5f,.05f), new Vector2(.5f,.42f), new Vector2(.41f,.5f), new Vector2(-.05f,.5f),
@@ -236,7 +236,7 @@ namespace HearthTable
                     center + new Vector3(width*(.23f+i*.055f), height*(.27f+i*.19f), depth*.496f), .0024f, 4);
         }
 
-        private static void CoolingRack170(Builder b)
+        private static void CoolingRack(Builder b)
         {
             for (int a = -1; a <= 1; a += 2) for (int c = -1; c <= 1; c += 2)
             {
@@ -256,10 +256,10 @@ namespace HearthTable
                 b.Rod("metal", new Vector3(x*.68f,.405f,.1f), new Vector3(x*.57f,.43f,.1f), .015f, 8);
             }
             for (int i = 0; i < 3; i++)
-                SlateBlock170(b, new Vector3(-.422f+i*.422f,.465f,0f), .414f, .81f, .155f, 71+i, new[]{"slateA","slateB","slateC"}[i]);
-            SlateBlock170(b, new Vector3(.25f,.161f,.075f), .39f, .38f, .057f, 88, "slateB");
-            SlateBlock170(b, new Vector3(.23f,.219f,.063f), .36f, .34f, .054f, 89, "slateA");
-            SlateBlock170(b, new Vector3(.27f,.274f,.058f), .32f, .3f, .048f, 90, "slateC");
+                SlateBlock(b, new Vector3(-.422f+i*.422f,.465f,0f), .414f, .81f, .155f, 71+i, new[]{"slateA","slateB","slateC"}[i]);
+            SlateBlock(b, new Vector3(.25f,.161f,.075f), .39f, .38f, .057f, 88, "slateB");
+            SlateBlock(b, new Vector3(.23f,.219f,.063f), .36f, .34f, .054f, 89, "slateA");
+            SlateBlock(b, new Vector3(.27f,.274f,.058f), .32f, .3f, .048f, 90, "slateC");
             var pestle = new Vector3(-.29f,.164f,.08f);
             b.Lathe("darkwood", pestle, new[]{.11f,.145f,.145f,.128f,.1f}, new[]{0f,.18f,.19f,.185f,.025f},20);
             for (int i = 0; i < 20; i++)
@@ -269,7 +269,7 @@ namespace HearthTable
             }
             for (int j = 0; j < 2; j++)
                 b.Lathe("metal", pestle, new[]{.12f+j*.021f,.122f+j*.021f,.12f+j*.021f}, new[]{.035f+j*.115f,.047f+j*.115f,.059f+j*.115f},24);
-            SlateBlock170(b, pestle + new Vector3(0f,.065f,0f), .15f, .14f, .065f, 91, "slateC");
+            SlateBlock(b, pestle + new Vector3(0f,.065f,0f), .15f, .14f, .065f, 91, "slateC");
             for (int i = 0; i < 14; i++)
             {
                 // Each strip's front edge uses sin(i*1.9) and its right edge sin((i+1)*1.9).
