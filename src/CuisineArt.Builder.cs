@@ -220,12 +220,12 @@ internal static partial class CuisineArt
                 for (int i = 0; i < normals.Length; i++) if (extras[i] != Vector3.zero) normals[i] = extras[i];
                 mesh.normals = normals;
                 if (IsFood) {
-                    float smooth = Faceting(pair.Key);
+                    float faceting = Faceting(pair.Key);
                     for (int i = 0; i < normals.Length; i += 3) {
                         Vector3 face = Vector3.Cross(pair.Value[i + 1] - pair.Value[i], pair.Value[i + 2] - pair.Value[i]).normalized;
                         // Faceting(m) lerps the custom normals back toward the flat face normal,
                         // from 0 (smooth) to 1 (fully faceted).
-                        for (int j = 0; j < 3; j++) if (extras[i + j] != Vector3.zero) normals[i + j] = Vector3.Lerp(normals[i + j], face, smooth).normalized;
+                        for (int j = 0; j < 3; j++) if (extras[i + j] != Vector3.zero) normals[i + j] = Vector3.Lerp(normals[i + j], face, faceting).normalized;
                     }
                     mesh.normals = normals;
                 }

@@ -60,8 +60,8 @@ namespace HearthTable
                 .GetComponentsInChildren<MeshRenderer>(true).Select(x => x.sharedMaterial)
                 .First(x => x.shader.name == "Standard");
             Material material = new Material(template); material.name = "HT_Food131_" + cacheKey;
-            Texture2D source_tex = (Texture2D)source.mainTexture; Color color = Color.black;
-            Color32[] source_pixels = source_tex.GetPixels32(); foreach (Color32 p in source_pixels) color += p; color /= source_pixels.Length; color.a = 1f;
+            Texture2D sourceTexture = (Texture2D)source.mainTexture; Color color = Color.black;
+            Color32[] sourcePixels = sourceTexture.GetPixels32(); foreach (Color32 p in sourcePixels) color += p; color /= sourcePixels.Length; color.a = 1f;
             if (key == "fiber") color = C("B78154");
             if (key == "scorch") color = C("3A251C");
             if (key == "split") color = C("DBC295");

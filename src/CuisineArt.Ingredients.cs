@@ -280,9 +280,9 @@ internal static partial class CuisineArt
             var noise = Mathf.Sin(angle * 3f + seed) * Mathf.Cos(latitude * 2.3f) + .45f * Mathf.Sin(angle * 5f - seed + latitude * 3f);
             if (kind == "berry with skin and calyx")
             {
-                var durface = 1f + .055f * noise;
-                cos *= durface;
-                sin *= durface;
+                var surface = 1f + .055f * noise;
+                cos *= surface;
+                sin *= surface;
                 // Pulls the top of the berry down near the axis, where horizontal is near zero,
                 // which forms the stem dip.
                 y -= .15f * Mathf.Exp(-horizontal * horizontal * 18f) * Mathf.Max(0, vertical);
@@ -315,9 +315,9 @@ internal static partial class CuisineArt
             }
             else if (kind == "scraped frozen scoop" || kind == "folded puree")
             {
-                var storage = .040f * Mathf.Sin(angle * 4f + latitude * 3f + seed) * horizontal;
-                cos *= 1f + storage;
-                sin *= 1f + storage;
+                var ripple = .040f * Mathf.Sin(angle * 4f + latitude * 3f + seed) * horizontal;
+                cos *= 1f + ripple;
+                sin *= 1f + ripple;
                 y *= 1f + .055f * noise;
             }
             else if (kind == "flowing sauce" || kind == "sliced ingredient")

@@ -299,14 +299,14 @@ namespace HearthTable
                     chunk = stream.Read(bytes, read, bytes.Length - read);
                     if (chunk == 0) throw new EndOfStreamException();
                 }
-                bool lightIcon = id == "HT_Hearty";
+                bool hudIcon = id == "HT_Hearty";
                 // The 2x2 size is only a placeholder; LoadImage resizes the texture. Only this one
                 // icon gets mipmaps, trilinear filtering and clamping, because the fourth argument
                 // turns mipmaps on.
                 var texture = new Texture2D(2, 2, TextureFormat.RGBA32,
-                    lightIcon) { name = id + "_icon" };
+                    hudIcon) { name = id + "_icon" };
                 if (!texture.LoadImage(bytes)) throw new Exception("Invalid icon " + id);
-                if (lightIcon)
+                if (hudIcon)
                 {
                     // Apply(true, false) builds the mipmaps and keeps the texture readable.
                     texture.Apply(true, false);
@@ -371,7 +371,7 @@ namespace HearthTable
             if (FoodSurfaces.TryGetValue(key, out var existing)) return existing;
             // The material is copied from one of the game's own Bread materials so it carries the
             // Standard shader. First throws if no such renderer exists.
-            var bread = Jotunn.Managers.PrefabManager.Instance
+            var bread = PrefabManager.Instance
                 .GetPrefab("Bread").transform.Find("attach")
                 .GetComponentsInChildren<MeshRenderer>(true)
                 .Select(r => r.sharedMaterial)

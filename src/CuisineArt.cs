@@ -23,7 +23,7 @@ namespace HearthTable
                 // The base tint is one sample at (30,30) of the source albedo. The source must be
                 // readable and at least 31 pixels on a side. Mat builds 128x128 textures, so this
                 // holds.
-                Color avg = src.GetPixel(30, 30);
+                Color tint = src.GetPixel(30, 30);
                 var t = new Texture2D(256, 256, TextureFormat.RGBA32, false);
                 t.name = m.name;
                 var px = new Color[256 * 256];
@@ -56,7 +56,7 @@ namespace HearthTable
                     // makes x the row. Anything driven by y (wood bands, stone waves) therefore
                     // runs along the texture's horizontal axis. CoolingPalette uses the same
                     // layout, so the two sets match.
-                    px[x * 256 + y] = new Color(avg.r * s, avg.g * s, avg.b * s, 1f);
+                    px[x * 256 + y] = new Color(tint.r * s, tint.g * s, tint.b * s, 1f);
                 }
                 t.SetPixels(px); t.Apply();
                 t.filterMode = FilterMode.Bilinear;

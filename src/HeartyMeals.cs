@@ -17,7 +17,7 @@ internal static class Hearty
 {
     internal const string Id = "HT_Hearty";
     internal const string Tooltip = "든든한 육수 요리가 휴식함의 체력, 스태미나 및 에이트르 회복 효과를 25% 강화합니다.";
-    internal static readonly int Hash = "HT_Hearty".GetStableHashCode();
+    internal static readonly int Hash = Id.GetStableHashCode();
     internal static readonly int RestedHash = "Rested".GetStableHashCode();
     /// <summary>
     /// Shared item names, with a "$" prefix, of broth foods; ordinal comparison matches token

@@ -274,11 +274,11 @@ namespace HearthTable
                 {
                     GameObject piece = Prefab("HT_A_" + id);
                     Transform visual = piece.transform.Find("ReplaceableVisual");
-                    if (!visual || (visual.localScale - Vector3.one * 1.25f).sqrMagnitude > .00001f || (piece.transform.localScale - Vector3.one).sqrMagnitude > .00001f) throw new Exception("Accessory visual scale/root mismatch " + id);
+                    if (!visual || (visual.localScale - Vector3.one * CuisineArt.AccessoryScale).sqrMagnitude > .00001f || (piece.transform.localScale - Vector3.one).sqrMagnitude > .00001f) throw new Exception("Accessory visual scale/root mismatch " + id);
                     BoxCollider collider = piece.GetComponents<BoxCollider>()[0];
-                    Vector3 expectedSize = (id == "Ferment" ? new Vector3(1.34f, .075f, .45f) : id == "Strainer" ? new Vector3(.6f, .08f, .47f) : new Vector3(1.27f, .2f, .81f)) * 1.25f;
+                    Vector3 expectedSize = (id == "Ferment" ? new Vector3(1.34f, .075f, .45f) : id == "Strainer" ? new Vector3(.6f, .08f, .47f) : new Vector3(1.27f, .2f, .81f)) * CuisineArt.AccessoryScale;
                     if ((collider.size - expectedSize).sqrMagnitude > .00001f) throw new Exception("Accessory collider scale mismatch " + id);
-                    Vector3 anchor = (id == "Ferment" ? new Vector3(0, .1f, .24f) : id == "Strainer" ? new Vector3(0, .57f, 0) : new Vector3(0, .64f, 0)) * 1.25f;
+                    Vector3 anchor = (id == "Ferment" ? new Vector3(0, .1f, .24f) : id == "Strainer" ? new Vector3(0, .57f, 0) : new Vector3(0, .64f, 0)) * CuisineArt.AccessoryScale;
                     if ((piece.GetComponent<StationExtension>().m_connectionOffset - anchor).sqrMagnitude > .00001f) throw new Exception("Accessory connection anchor mismatch " + id);
                     if (piece.GetComponent<Piece>().m_notOnFloor != (id == "Ferment")) throw new Exception("Accessory mounting rule mismatch " + id);
                 }
@@ -292,9 +292,9 @@ namespace HearthTable
                     Sprite expected = CuisineArt.Icon(dish.id);
                     if (expected && Items[dish.id].GetComponent<ItemDrop>().m_itemData.m_shared.m_icons[0] != expected) throw new Exception("Food icon mismatch " + dish.id);
                 }
-                if (System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceNames().Any(n => n.StartsWith("HearthTable.icons.")))
+                if (Assembly.GetExecutingAssembly().GetManifestResourceNames().Any(n => n.StartsWith("HearthTable.icons.")))
                 {
-                    if (System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceNames().Count(n => n.StartsWith("HearthTable.icons.")) != foodCount + Data.accessoryNames.Count + 1 + OvenCooking.Ids.Length) throw new Exception("Missing embedded item/accessory/Hearty icons");
+                    if (Assembly.GetExecutingAssembly().GetManifestResourceNames().Count(n => n.StartsWith("HearthTable.icons.")) != foodCount + Data.accessoryNames.Count + 1 + OvenCooking.Ids.Length) throw new Exception("Missing embedded item/accessory/Hearty icons");
                     foreach (Dish dish in Data.foods.Concat(Data.intermediates)) if (!CuisineArt.Icon(dish.id)) throw new Exception("Missing embedded icon " + dish.id);
                     // Every kitchen accessory must also resolve its exact embedded solid icon used by
                     // the building menu (BuildAccessory assigns Piece.m_icon from CuisineArt.Icon).
@@ -514,8 +514,8 @@ namespace HearthTable
             foreach (Component component in prefab.GetComponents<Component>()) if (!(component is Transform) && !(component is Piece) && !(component is ZNetView) && !(component is WearNTear)) UnityEngine.Object.DestroyImmediate(component);
             Accessory marker = prefab.AddComponent<Accessory>(); marker.Id = id;
             Piece piece = prefab.GetComponent<Piece>();
-            Piece vanillaMaterial = Prefab("piece_cauldron").GetComponent<Piece>();
-            piece.m_category = vanillaMaterial.m_category; piece.m_usage = vanillaMaterial.m_usage; piece.m_name = "$HT_A_" + id; piece.m_description = "$HT_A_" + id + "_desc"; piece.m_resources = Requirements(cost); piece.m_comfort = 0; piece.m_isUpgrade = false;
+            Piece cauldron = Prefab("piece_cauldron").GetComponent<Piece>();
+            piece.m_category = cauldron.m_category; piece.m_usage = cauldron.m_usage; piece.m_name = "$HT_A_" + id; piece.m_description = "$HT_A_" + id + "_desc"; piece.m_resources = Requirements(cost); piece.m_comfort = 0; piece.m_isUpgrade = false;
             // Copy the vanilla butcher-table extension's station link and connection settings.
             StationExtension nativeExtension = Prefab("cauldron_ext3_butchertable").GetComponent<StationExtension>();
             StationExtension extension = prefab.AddComponent<StationExtension>();
@@ -526,7 +526,7 @@ namespace HearthTable
             extension.m_continousConnection = nativeExtension.m_continousConnection;
             extension.m_hoverOffset = nativeExtension.m_hoverOffset;
             // The anchors match the 1.25 visual scale, and the self-test checks the same values.
-            extension.m_connectionOffset = (id == "Ferment" ? new Vector3(0, .1f, .24f) : id == "Strainer" ? new Vector3(0, .57f, 0) : new Vector3(0, .64f, 0)) * 1.25f;
+            extension.m_connectionOffset = (id == "Ferment" ? new Vector3(0, .1f, .24f) : id == "Strainer" ? new Vector3(0, .57f, 0) : new Vector3(0, .64f, 0)) * CuisineArt.AccessoryScale;
             // No build-time station requirement is set on the piece.
             piece.m_spaceRequirement = .5f; piece.m_craftingStation = null; piece.m_groundOnly = false; piece.m_groundPiece = false;
             piece.m_notOnFloor = id == "Ferment"; piece.m_notOnTiltingSurface = id != "Ferment"; piece.m_inCeilingOnly = false; piece.m_noClipping = false; piece.m_canRotate = true;

@@ -19,8 +19,8 @@ internal static class RecipeDiscovery {
     /// </summary>
     internal static void Refresh(Player player) {
         if(!player||player!=Player.m_localPlayer||!player.GetCurrentCraftingStation())return;
-        foreach(string item in Plugin.Rules.Keys) {
-            var custom=ItemManager.Instance.GetRecipe(item);
+        foreach(string recipeName in Plugin.Rules.Keys) {
+            var custom=ItemManager.Instance.GetRecipe(recipeName);
             if(custom==null)continue;
             Recipe recipe=custom.Recipe;
             // Only enabled, still-unknown recipes whose requirements the player meets trigger a
@@ -50,7 +50,7 @@ internal static class RecipeVisibilityDiagnostic {
         // Clearing previous when away from the right station makes the next visit log again even
         // if nothing changed.
         if(!station||station.m_name!=recipe.m_craftingStation.m_name){previous=null;return;}
-        HashSet<string> cool=Kitchen.Near(station);
+        HashSet<string> near=Kitchen.Near(station);
         // Coolers are listed within 8 metres so the logged distances can be compared with what
         // Kitchen.Near reports.
         var pieces=new List<Piece>();Piece.GetAllPiecesInRadius(station.transform.position,8f,pieces);
@@ -59,7 +59,7 @@ internal static class RecipeVisibilityDiagnostic {
         var search=AccessTools.Field(typeof(Player),"s_FilterCraft").GetValue(null) as IEnumerable<string>;
         var message="Recipe visibility HT_F_58: enabled="+recipe.m_enabled+"; registered="+ObjectDB.instance.m_recipes.Contains(recipe)+"; known="+player.IsRecipeKnown(recipe.m_item.m_itemData.m_shared.m_name)
             +"; availableBeforeHearthFilter="+available.Contains(recipe)+"; hearthAllowed="+Kitchen.Allowed(player,recipe)+"; stationLevel="+station.GetLevel(true)+"/"+recipe.m_minStationLevel
-            +"; coolingInRange="+cool.Contains("Cool")+"; coolingDistances=["+distances+"]; materials=["+string.Join(",",recipe.m_resources.Select(r=>r.m_resItem.name+":"+player.IsKnownMaterial(r.m_resItem.m_itemData.m_shared.m_name)))+"]; search=["+(search==null?"":string.Join(",",search))+"]";
+            +"; coolingInRange="+near.Contains("Cool")+"; coolingDistances=["+distances+"]; materials=["+string.Join(",",recipe.m_resources.Select(r=>r.m_resItem.name+":"+player.IsKnownMaterial(r.m_resItem.m_itemData.m_shared.m_name)))+"]; search=["+(search==null?"":string.Join(",",search))+"]";
         // Logs only when the text changes, giving one line per state change instead of one every 2
         // seconds.
         if(message!=previous){previous=message;Plugin.DiagnosticLog.LogInfo(message);}

@@ -30,10 +30,10 @@ static class RequirementLabels {
     private static void Postfix(Transform __0,Piece.Requirement __1) {
         Transform name=__0.Find("res_name");if(!name)return;
         var label=name.GetComponent<TMP_Text>();if(!label)return;
-        bool discipline=__1!=null&&__1.m_resItem&&__1.m_resItem.m_itemData.m_shared.m_name.StartsWith("$HT_M_");
+        bool modMaterial=__1!=null&&__1.m_resItem&&__1.m_resItem.m_itemData.m_shared.m_name.StartsWith("$HT_M_");
         // Requirement rows are pooled; a row that showed a mod material gets its original layout
         // back.
-        if(!discipline) {
+        if(!modMaterial) {
             if(Original.TryGetValue(label,out Layout o)) {
                 label.enableAutoSizing=o.auto;label.textWrappingMode=o.wrapping;label.overflowMode=o.overflow;
                 label.fontSizeMin=o.min;label.fontSizeMax=o.max;label.fontSize=o.size;Original.Remove(label);

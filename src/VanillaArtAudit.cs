@@ -29,7 +29,7 @@ internal static class VanillaArtAudit {
         foreach(string n in prefabs) {
             // Any missing reference prefab stops the whole capture instead of producing a partial
             // set.
-            GameObject prefab=Jotunn.Managers.PrefabManager.Instance.GetPrefab(n);if(!prefab)throw new($"Missing audited reference {n}");
+            GameObject prefab=PrefabManager.Instance.GetPrefab(n);if(!prefab)throw new($"Missing audited reference {n}");
             var item=prefab.GetComponent<ItemDrop>();
             if(item) {
                 var sprite=item.m_itemData.m_shared.m_icons[0];Texture2D src=sprite.texture;
@@ -81,7 +81,7 @@ internal static class VanillaArtAudit {
                 } finally {UnityEngine.Object.DestroyImmediate(preview);}
             }
         }
-        File.WriteAllText(Path.Combine(root,"audit.json"),Newtonsoft.Json.JsonConvert.SerializeObject(records,Newtonsoft.Json.Formatting.Indented));
+        File.WriteAllText(Path.Combine(root,"audit.json"),JsonConvert.SerializeObject(records,Formatting.Indented));
         } finally {UnityEngine.Object.DestroyImmediate(cameraObject);UnityEngine.Object.DestroyImmediate(lightObject);}
     }
 }
