@@ -21,9 +21,9 @@ namespace HearthTable
             // (sin(π/2) = 1) and zero at both ends.
             Func<int, int, Vector3> q = (k, j) =>
             {
-                float at = k / 12f; float by = j * Mathf.PI / 10f;
-                float scale = radius * (0.91f + 0.09f * Mathf.Sin(at * Mathf.PI));
-                return p + rot * P((at - 0.5f) * length, Mathf.Sin(by) * scale, Mathf.Cos(by) * scale + Mathf.Sin(at * Mathf.PI) * bend);
+                float along = k / 12f; float angle = j * Mathf.PI / 10f;
+                float scale = radius * (0.91f + 0.09f * Mathf.Sin(along * Mathf.PI));
+                return p + rot * P((along - 0.5f) * length, Mathf.Sin(angle) * scale, Mathf.Cos(angle) * scale + Mathf.Sin(along * Mathf.PI) * bend);
             };
             for (int k = 0; k < 12; k++) for (int j = 0; j < 20; j++)
             {

@@ -470,7 +470,7 @@ namespace HearthTable
                     {
                         float u = .4f + ridge * .18f;
                         float v = .35f + step * .075f + ridge * .67f;
-                        b.Rod("iceRidge152", sample(u, v) * 1f + Vector3.up * .001f,
+                        b.Rod("iceRidge152", sample(u, v) + Vector3.up * .001f,
                             sample(u + .025f, v + .073f) + Vector3.up * .001f, .0014f, 5);
                     }
                 for (int i = 0; i < 15; i++)
